@@ -1,0 +1,67 @@
+using CM_PDF2CADDYTIFF;
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.ServiceProcess;
+using System.IO;
+
+
+namespace CM_PDF2CADDYTIFFSVC
+{
+    public class CM_PDF2CADDYTIFFSVC : ServiceBase
+    {
+        private System.ComponentModel.IContainer components;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.ServiceName = "Service1";
+
+        }
+        public CM_PDF2CADDYTIFFSVC()
+        {
+            InitializeComponent();
+
+        }
+
+        CM_PDF2CADDYTIFFApp app;
+        protected override void OnStart(string[] args)
+        {
+            try
+            {
+                string exe_path = CM_PDF2CADDYTIFFApp.GetConfigFolderPath();
+                // The settings file is named after the engine, for example an app named X reads
+                // X.xml from the config folder.
+                exe_path = Path.Combine(exe_path, CM_PDF2CADDYTIFFApp.GetAppName() + ".xml");
+                app = new CM_PDF2CADDYTIFFApp(exe_path);
+                app.InitServerPort(8866);
+                app.Start();
+            }
+            catch (Exception ex)
+            {
+                // Only the message is logged, and the service still reports as started, so a
+                // failed startup leaves the service running with no engine.
+                EventLog.WriteEntry(ex.Message);
+            }
+        }
+
+        protected override void OnStop()
+        {
+            // The app field stays null when construction in OnStart threw, so stopping must not
+            // assume it exists.
+            if (app != null)
+            {
+                app.Stop();
+            }
+        }
+    }
+}
