@@ -38,12 +38,11 @@ namespace CM_PDF2CADDYTIFF
         private RemotingObject client;
 
         /// <summary>
-        /// Resolves variables such as CONFIG_FOLDER in the configured path and strips every "/"
-        /// from the result.
+        /// Resolves variables such as CONFIG_FOLDER in the configured path.
         /// </summary>
-        public String InputFolder { get { return CreateVariableSolver ().Solve(config.InputFolder ,true,"",false).Replace("/",""); } set { config.InputFolder = value; } }
-        public String OutputFolder { get { return CreateVariableSolver ().Solve(config.OutputFolder ,true,"",false).Replace("/",""); } set { config.OutputFolder = value; } }
-        public String ErrorFolder { get { return CreateVariableSolver ().Solve(config.ErrorFolder ,true,"",false).Replace("/",""); } set { config.ErrorFolder = value; } }
+        public String InputFolder { get { return CreateVariableSolver ().Solve(config.InputFolder ,true,"",false); } set { config.InputFolder = value; } }
+        public String OutputFolder { get { return CreateVariableSolver ().Solve(config.OutputFolder ,true,"",false); } set { config.OutputFolder = value; } }
+        public String ErrorFolder { get { return CreateVariableSolver ().Solve(config.ErrorFolder ,true,"",false); } set { config.ErrorFolder = value; } }
 
 
         public LogFile Log { get { return log; } }
@@ -86,7 +85,7 @@ namespace CM_PDF2CADDYTIFF
                     return;
                 try
                 {
-                    client.GetStatistics (ref totalFiles, ref processedFiles, ref errors ,ref currentFile);
+                    client.GetStatistics (out totalFiles, out processedFiles, out errors ,out currentFile);
                 }catch
                 {}
             }

@@ -1,7 +1,6 @@
 using AppConfig;
 using System.Windows.Forms;
 using System.IO;
-using CommonUtils;
 using NETCommon.Shell;
 
 

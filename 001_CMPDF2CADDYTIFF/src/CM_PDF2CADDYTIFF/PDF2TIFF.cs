@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using CommonUtils.ExceptionsHandler;
 using GdPicture9;
 using System.Drawing;
 using m1;

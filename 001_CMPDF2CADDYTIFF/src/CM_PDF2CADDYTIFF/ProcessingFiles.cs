@@ -4,8 +4,6 @@ using System.IO;
 using System.Drawing.Imaging;
 using ProcessingFramework;
 using Tiff2RalletecTiff;
-using Tiff2RalletecTiff.Image;
-using Tiff2RalletecTiff.Compression;
 
 using NETCommon.Logging;
 

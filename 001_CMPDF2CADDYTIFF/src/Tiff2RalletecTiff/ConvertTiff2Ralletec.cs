@@ -4,7 +4,6 @@ using System.Linq;
 using BitMiracle.LibTiff.Classic;
 using System.IO;
 using System.Windows.Forms;
-using CommonUtils.ExceptionsHandler;
 
 namespace Tiff2RalletecTiff
 {
@@ -67,7 +66,8 @@ namespace Tiff2RalletecTiff
             //read the header tifftag and compare the ident
             TiffFile tiffFile = new TiffFile();
             // The result is true even when the file is already CADDY, in which case tiff_out is
-            // not written. The temporary file is never deleted.
+            // not written, and false when ToCaddy refuses the page. The temporary file is never
+            // deleted.
             if (tiffFile.Open(temp_file) == false)
             {
                 return false;
@@ -77,10 +77,10 @@ namespace Tiff2RalletecTiff
             List<CaddyError> caddyErrors = new List<CaddyError>();
             bool ret = tiffFile.IsCaddy(ref caddyErrors);
             if (!ret)
-                tiffFile.ToCaddy(tiff_out);
+                ret = tiffFile.ToCaddy(tiff_out);
    
             tiffFile.Close();
-            return true;
+            return ret;
 
             
         }

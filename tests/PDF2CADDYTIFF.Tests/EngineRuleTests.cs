@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using CM_PDF2CADDYTIFF;
+using NETCommon.Logging;
+using Tiff2RalletecTiff;
+using Xunit;
+
+namespace PDF2CADDYTIFF.Tests
+{
+    /// <summary>
+    /// The rules the service's jobs rest on: config, profiles, archive and output naming, and the
+    /// drawing-system checks.
+    /// </summary>
+    public class EngineRuleTests
+    {
+        readonly string root = TestFiles.NewFolder();
+
+        public EngineRuleTests()
+        {
+            ConverterProfile.profilesFolder = Path.Combine(root, "Profiles");
+        }
+
+        [Fact]
+        public void ConfigRoundTripsAndKeysMissingFromTheFileKeepTheirDefaults()
+        {
+            string path = Path.Combine(root, "config.xml");
+            CM_PDF2CADDYTIFFConfig config = new CM_PDF2CADDYTIFFConfig();
+            Assert.Equal(500, config.MaxLogSizeKB);
+            Assert.True(config.EnableLog);
+            Assert.Equal(5, config.NrFolderThreads);
+            Assert.Equal(1000, config.MaxFilesToRead);
+            Assert.Equal("Default", config.DefaultProfile);
+
+            config.InputFolder = "/data/in";
+            config.TrayIcon = true;
+            config.NrFolderThreads = 2;
+            config.Lang = "de-DE";
+            config.Save(path);
+            CM_PDF2CADDYTIFFConfig loaded = new CM_PDF2CADDYTIFFConfig();
+            loaded.Load(path);
+            Assert.Equal("/data/in", loaded.InputFolder);
+            Assert.True(loaded.TrayIcon);
+            Assert.Equal(2, loaded.NrFolderThreads);
+            Assert.Equal("de-DE", loaded.Lang);
+
+            // A file holding only the Folders section leaves every other setting at its default.
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            foreach (XmlNode section in new List<XmlNode>(EnumerateChildren(doc.DocumentElement)))
+                if (!section.OuterXml.Contains("InputFolder"))
+                    doc.DocumentElement.RemoveChild(section);
+            doc.Save(path);
+            loaded = new CM_PDF2CADDYTIFFConfig();
+            loaded.Load(path);
+            Assert.Equal("/data/in", loaded.InputFolder);
+            Assert.False(loaded.TrayIcon);
+            Assert.Equal(5, loaded.NrFolderThreads);
+        }
+
+        static IEnumerable<XmlNode> EnumerateChildren(XmlNode node)
+        {
+            foreach (XmlNode child in node.ChildNodes)
+                yield return child;
+        }
+
+        [Fact]
+        public void ProfilesAreCreatedCopiedRenamedAndDeletedByTheirRules()
+        {
+            ConverterProfile profile = new ConverterProfile();
+            Assert.True(ConverterProfile.CreateDefaultProfile());
+            Assert.False(ConverterProfile.CreateDefaultProfile());
+
+            profile.PageFormat = "Letter";
+            Assert.True(profile.CreateProfile("Letter"));
+            Assert.False(profile.CreateProfile("Letter"));
+
+            // A copy is never the default, and a taken name gets "-1".
+            Assert.True(profile.CopyProfile("Default", "Copy of Default"));
+            Assert.True(profile.CopyProfile("Default", "Copy of Default"));
+            ConverterProfile copy = new ConverterProfile();
+            copy.FromFile("Copy of Default-1");
+            Assert.False(copy.IsDefault);
+            Assert.Equal("Copy of Default-1", copy.Name);
+            Assert.False(profile.CopyProfile("Missing", "Other"));
+
+            Assert.True(profile.RenameProfile("Letter", "US Letter"));
+            Assert.False(profile.RenameProfile("Letter", "Again"));
+
+            Assert.True(profile.DeleteProfile("Copy of Default"));
+            Assert.False(profile.DeleteProfile("Copy of Default"));
+
+            List<string> names = new List<string>();
+            foreach (ConverterProfile p in ConverterProfile.GetProfiles())
+                names.Add(p.Name);
+            names.Sort();
+            Assert.Equal(new[] { "Copy of Default-1", "Default", "US Letter" }, names.ToArray());
+            ConverterProfile letter = new ConverterProfile();
+            letter.FromFile("US Letter");
+            Assert.Equal("Letter", letter.PageFormat);
+        }
+
+        [Fact]
+        public void ArchiveFoldersAreNamedAfterTheFileWithACounterWhenTaken()
+        {
+            ProcessingFiles processing = new ProcessingFiles();
+            processing.Log = new LogFile(root, "test.log");
+            processing.CurrentProfile.DeleteInput = false;
+            processing.CurrentProfile.ArchiveInput = true;
+            processing.CurrentProfile.ArchiveFolder = Path.Combine(root, "Archive");
+            string tif = Path.Combine(root, "00000001.tif");
+            File.WriteAllText(tif, "page");
+
+            foreach (string expected in new[] { "x", "x_01", "x_02" })
+            {
+                string pdf = Path.Combine(root, "x.pdf");
+                File.WriteAllText(pdf, "pdf");
+                processing.ArchiveDeleteFiles(pdf, new List<string> { tif });
+                Assert.False(File.Exists(pdf));
+                Assert.True(File.Exists(Path.Combine(root, "Archive", expected, "x.pdf")));
+                Assert.True(File.Exists(Path.Combine(root, "Archive", expected, "00000001.tif")));
+            }
+            Assert.True(File.Exists(tif));
+
+            // Deleting wins over archiving.
+            processing.CurrentProfile.DeleteInput = true;
+            string last = Path.Combine(root, "y.pdf");
+            File.WriteAllText(last, "pdf");
+            processing.ArchiveDeleteFiles(last, new List<string>());
+            Assert.False(File.Exists(last));
+            Assert.False(Directory.Exists(Path.Combine(root, "Archive", "y")));
+        }
+
+        [Fact]
+        public void ASecondPdfOfTheSameNameGoesToANumberedOutputFolder()
+        {
+            ConverterProfile.CreateDefaultProfile();
+            string output = Path.Combine(root, "Output");
+            foreach (string expected in new[] { "plan", "plan_01" })
+            {
+                string pdf = Path.Combine(root, "plan.pdf");
+                TestFiles.WritePdf(pdf, 1);
+                ProcessingFiles processing = new ProcessingFiles();
+                processing.Log = new LogFile(root, "test.log");
+                processing.OutputFolder = output;
+                processing.DefaultProfile = "Default";
+                Assert.True(processing.ProcessFile(pdf));
+                Assert.False(processing.IsError);
+                Assert.True(File.Exists(Path.Combine(output, expected, "00000001.tif")));
+            }
+        }
+
+        [Fact]
+        public void OnlyA4AndLetterAt300DpiWithinFivePixelsAreCaddySizes()
+        {
+            TiffFile file = new TiffFile();
+            Assert.True(file.IsA4Letter(3508, 2480));
+            Assert.True(file.IsA4Letter(2478, 3513));
+            Assert.True(file.IsA4Letter(3300, 2550));
+            Assert.True(file.IsA4Letter(2555, 3295));
+            Assert.False(file.IsA4Letter(3514, 2480));
+            Assert.False(file.IsA4Letter(2480, 2480));
+            Assert.False(file.IsA4Letter(1240, 1754));
+        }
+
+        [Fact]
+        public void IsCaddyNamesEachDeviationOfAPage()
+        {
+            string path = Path.Combine(root, "small.tif");
+            TestFiles.WriteG4Tiff(path, 1000, 1000);
+            TiffFile file = new TiffFile();
+            Assert.True(file.Open(path));
+            List<CaddyError> errors = new List<CaddyError>();
+
+            Assert.False(file.IsCaddy(ref errors));
+            Assert.Contains(errors, e => e.err == "Some mandatory tags are missing");
+            Assert.Contains(errors, e => e.err.StartsWith("Invalid dimensions for page: 1000x1000"));
+            Assert.False(file.CanObtainCaddy());
+        }
+    }
+}
