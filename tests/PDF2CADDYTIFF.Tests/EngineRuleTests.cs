@@ -31,6 +31,9 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Equal(5, config.NrFolderThreads);
             Assert.Equal(1000, config.MaxFilesToRead);
             Assert.Equal("Default", config.DefaultProfile);
+            config.Save(path);
+            config.Load(path);
+            Assert.Equal("", config.Lang);
 
             config.InputFolder = "/data/in";
             config.TrayIcon = true;
