@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Channels;
 using System.Threading;
 using BitMiracle.LibTiff.Classic;
 using CM_PDF2CADDYTIFF;
@@ -23,19 +24,13 @@ namespace PDF2CADDYTIFF.Tests
 
         string ConfigPath { get { return Path.Combine(root, "PDF2CADDYTIFF.xml"); } }
 
-        /// <summary>
-        /// Writes a config whose folders lie in the test folder, then builds the app on it.
-        /// </summary>
         CM_PDF2CADDYTIFFApp CreateApp()
         {
-            ConverterProfile.profilesFolder = Path.Combine(root, "Profiles");
-            CM_PDF2CADDYTIFFConfig config = new CM_PDF2CADDYTIFFConfig();
-            config.InputFolder = Path.Combine(root, "Input");
-            config.OutputFolder = Path.Combine(root, "Output");
-            config.ErrorFolder = Path.Combine(root, "Error");
-            config.Save(ConfigPath);
-            app = new CM_PDF2CADDYTIFFApp(ConfigPath);
-            app.InitServerPort(8866);
+            // Earlier tests of this process may have left a client channel that would keep the
+            // service's own channel from registering; the service runs in a process of its own.
+            foreach (IChannel channel in ChannelServices.RegisteredChannels)
+                ChannelServices.UnregisterChannel(channel);
+            app = TestFiles.CreateApp(root);
             return app;
         }
 
@@ -123,14 +118,17 @@ namespace PDF2CADDYTIFF.Tests
             CreateApp().Start();
             string pdf = Path.Combine(root, "Input", "stats.pdf");
             TestFiles.WritePdf(pdf, 1);
-            WaitFor(() => app.ProcessedFiles == 1);
 
-            int total, processed, errors;
-            string current;
-            new CM_PDF2CADDYTIFFApp(Path.Combine(root, "client", "client.xml")).GetStatisticsRemote(out total, out processed, out errors, out current);
+            int total = -1, processed = 0, errors = -1;
+            string current = null;
+            CM_PDF2CADDYTIFFApp client = new CM_PDF2CADDYTIFFApp(Path.Combine(root, "client", "client.xml"));
+            WaitFor(() =>
+            {
+                client.GetStatisticsRemote(out total, out processed, out errors, out current);
+                return processed == 1;
+            });
 
             Assert.Equal(0, total);
-            Assert.Equal(1, processed);
             Assert.Equal(0, errors);
             Assert.Equal(pdf, current);
         }

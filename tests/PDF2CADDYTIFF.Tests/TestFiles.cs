@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using BitMiracle.LibTiff.Classic;
+using CM_PDF2CADDYTIFF;
 
 namespace PDF2CADDYTIFF.Tests
 {
@@ -17,6 +18,51 @@ namespace PDF2CADDYTIFF.Tests
             string folder = Path.Combine(Path.GetTempPath(), "pdf2caddytiff-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>
+        /// Writes a config whose folders and profiles lie in the test folder, then builds the app on
+        /// it as the service does.
+        /// </summary>
+        public static CM_PDF2CADDYTIFFApp CreateApp(string root)
+        {
+            ConverterProfile.profilesFolder = Path.Combine(root, "Profiles");
+            CM_PDF2CADDYTIFFConfig config = new CM_PDF2CADDYTIFFConfig();
+            config.InputFolder = Path.Combine(root, "Input");
+            config.OutputFolder = Path.Combine(root, "Output");
+            config.ErrorFolder = Path.Combine(root, "Error");
+            string configPath = Path.Combine(root, "PDF2CADDYTIFF.xml");
+            config.Save(configPath);
+            CM_PDF2CADDYTIFFApp app = new CM_PDF2CADDYTIFFApp(configPath);
+            app.InitServerPort(8866);
+            return app;
+        }
+
+        /// <summary>
+        /// Runs the sc stand-in (first on PATH) and returns its output.
+        /// </summary>
+        public static string Sc(params string[] args)
+        {
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("sc", string.Join(" ", args));
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (System.Diagnostics.Process sc = System.Diagnostics.Process.Start(start))
+            {
+                string output = sc.StandardOutput.ReadToEnd();
+                sc.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// A file of the checkout, found from the test assembly's folder.
+        /// </summary>
+        public static string RepoPath(string relative)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "PDF2CADDYTIFF.slnx")))
+                folder = Path.GetDirectoryName(folder);
+            return Path.Combine(folder, relative);
         }
 
         /// <summary>

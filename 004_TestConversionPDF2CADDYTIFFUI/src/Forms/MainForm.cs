@@ -9,7 +9,6 @@ using NETCommon.UI.Forms;
 using NETCommon.UI.Quick;
 using NETCommon.UI.Utils;
 using NETCommon.UI.Controls;
-using NETCommon.Utils;
 
 using CM_PDF2CADDYTIFF;
 using TestConversionPDF2CADDYTIFF.Properties;
@@ -422,7 +421,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             if (ServiceStatusMon.IsStarted)
             {
                 ni.Icon = Resources.CM_PDF2CADDYTIFF;
-                app.GetStatisticsRemote(ref cntProcessing, ref MBytesProcessing, ref cntToday, ref todayDate);
+                app.GetStatisticsRemote(out cntProcessing, out MBytesProcessing, out cntToday, out todayDate);
                 if (cntProcessing == 0) remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strWaiting);
                 else remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strProcessing);
             }
