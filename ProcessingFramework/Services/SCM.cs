@@ -42,16 +42,6 @@ namespace ProcessingFramework.Services
             return false;
         }
 
-        /// <summary>
-        /// Runs "sc config serviceName obj= account password= password" without asking or
-        /// showing anything. True when sc succeeded.
-        /// </summary>
-        public static bool ConfigureServiceAccount(string serviceName, string account, string password)
-        {
-            string output;
-            return Configure(serviceName, account, password, out output);
-        }
-
         #endregion
 
         #region Private methods

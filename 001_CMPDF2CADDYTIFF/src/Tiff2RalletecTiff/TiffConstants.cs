@@ -84,12 +84,6 @@ namespace Tiff2RalletecTiff
     /// </summary>
     public enum CompressionType : uint
     {
-        None = 1,
-        CCITT_RLE = 2,
-        Group3_FAX = 3,
-        Group4_FAX = 4,
-        LZW = 5,
-        JPEG = 6,
-        PackBits = 32773
+        Group4_FAX = 4
     }
 }
