@@ -64,33 +64,38 @@ namespace PDF2CADDYTIFF.Tests
         }
 
         [Fact]
-        public void PdfInInputFolderBecomesOneCaddyTiffPerPageWithWatermark()
+        public void PdfsInInputFolderBecomeOneCaddyTiffPerPageWithWatermark()
         {
             CreateApp().Start();
-            string pdf = Path.Combine(root, "Input", "drawing.pdf");
-            TestFiles.WritePdf(pdf, 2);
+            // Two PDFs at once are converted on parallel workers.
+            string[] names = { "drawing", "second" };
+            foreach (string name in names)
+                TestFiles.WritePdf(Path.Combine(root, "Input", name + ".pdf"), 2);
 
-            string folder = Path.Combine(root, "Output", "drawing");
-            WaitFor(() => !File.Exists(pdf) && File.Exists(Path.Combine(folder, "00000002.tif")) && app.ProcessedFiles == 1);
-
-            Assert.Equal(new[] { "00000001.tif", "00000002.tif" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n).ToArray());
-            foreach (string tif in Directory.GetFiles(folder))
+            WaitFor(() => app.ProcessedFiles == 2);
+            foreach (string name in names)
             {
-                using (Tiff tiff = Tiff.Open(tif, "r"))
+                string folder = Path.Combine(root, "Output", name);
+                Assert.False(File.Exists(Path.Combine(root, "Input", name + ".pdf")));
+                Assert.Equal(new[] { "00000001.tif", "00000002.tif" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n).ToArray());
+                foreach (string tif in Directory.GetFiles(folder))
                 {
-                    Assert.Equal(1, tiff.GetField(TiffTag.BITSPERSAMPLE)[0].ToInt());
-                    Assert.Equal((int)Compression.CCITTFAX4, tiff.GetField(TiffTag.COMPRESSION)[0].ToInt());
-                    Assert.Equal(300f, tiff.GetField(TiffTag.XRESOLUTION)[0].ToFloat());
-                    Assert.Equal(2480, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
-                    Assert.Equal(3508, tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt());
-                    // The page is blank in its middle, so black there is the watermark.
-                    int black = TestFiles.CountBlack(tiff, 1040, 1550, 400, 400);
-                    Assert.True(black > 1000, black + " black pixels");
+                    using (Tiff tiff = Tiff.Open(tif, "r"))
+                    {
+                        Assert.Equal(1, tiff.GetField(TiffTag.BITSPERSAMPLE)[0].ToInt());
+                        Assert.Equal((int)Compression.CCITTFAX4, tiff.GetField(TiffTag.COMPRESSION)[0].ToInt());
+                        Assert.Equal(300f, tiff.GetField(TiffTag.XRESOLUTION)[0].ToFloat());
+                        Assert.Equal(2480, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
+                        Assert.Equal(3508, tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt());
+                        // The page is blank in its middle, so black there is the watermark.
+                        int black = TestFiles.CountBlack(tiff, 1040, 1550, 400, 400);
+                        Assert.True(black > 1000, black + " black pixels");
+                    }
+                    TiffFile caddy = new TiffFile();
+                    Assert.True(caddy.Open(tif));
+                    List<CaddyError> errors = new List<CaddyError>();
+                    Assert.True(caddy.IsCaddy(ref errors), tif + ": " + string.Join("; ", errors.Select(e => e.GetFullError())));
                 }
-                TiffFile caddy = new TiffFile();
-                Assert.True(caddy.Open(tif));
-                List<CaddyError> errors = new List<CaddyError>();
-                Assert.True(caddy.IsCaddy(ref errors), string.Join("; ", errors.Select(e => e.GetFullError())));
             }
             string log = File.ReadAllText(app.LogFilePath);
             Assert.Contains("drawing.pdf", log);

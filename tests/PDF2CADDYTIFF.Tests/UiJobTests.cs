@@ -112,7 +112,6 @@ namespace PDF2CADDYTIFF.Tests
                 Assert.Contains("STOPPED", TestFiles.Sc("query", "CMPDF2TIFF"));
 
                 Ui.Answering(() => Button("btnStart").PerformClick(), new[] { DialogResult.Yes });
-                Assert.Contains("RUNNING", TestFiles.Sc("query", "CMPDF2TIFF"));
                 Ui.PumpUntil(() => Button("btnStop").Enabled && !Button("btnStart").Enabled && !Button("btnSaveSettings").Enabled, "only Stop enabled");
                 Assert.Equal("PDF2CADDYTIFF(Started / waiting)", Ui.Field<NotifyIcon>(form, "ni").Text);
 

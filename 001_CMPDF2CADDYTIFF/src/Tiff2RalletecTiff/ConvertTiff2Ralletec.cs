@@ -18,10 +18,11 @@ namespace Tiff2RalletecTiff
             if (!File.Exists(tiff_in))
                 return false;
 
-            // GetTempFileName creates an empty file. It is renamed to the output's base name in
-            // the temp folder, and any existing file with that name is deleted first.
+            // GetTempFileName creates an empty file with a unique name. It is renamed to that name
+            // plus the output's base name in the temp folder, so parallel conversions of pages
+            // with the same name never share it; any existing file with that name is deleted first.
             string tmp_file = Path.GetTempFileName();
-            string temp_file = Path.GetDirectoryName(tmp_file) + @"\" + Path.GetFileNameWithoutExtension(tiff_out) + @".tif";
+            string temp_file = Path.GetDirectoryName(tmp_file) + @"\" + Path.GetFileNameWithoutExtension(tmp_file) + "_" + Path.GetFileNameWithoutExtension(tiff_out) + @".tif";
 
             if (File.Exists(temp_file))
                 File.Delete(temp_file);
