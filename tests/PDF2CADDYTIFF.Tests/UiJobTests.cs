@@ -289,18 +289,22 @@ namespace PDF2CADDYTIFF.Tests
         [Fact]
         public void LogPageShowsRefreshesAndClearsTheLog()
         {
+            app = TestFiles.CreateApp(root);
+            app.Log.Multithread = false;
+            app.Log.WriteLine("a line written before the window opened");
             ShowMainForm();
             Ui.Run(() =>
             {
                 Open("Log");
                 LogControl log = Page<LogControl>();
+                TextBox text = Ui.Field<TextBox>(log, "txtLog");
                 Assert.Equal(app.LogFilePath, Ui.Field<TextBox>(log, "txtFileLog").Text);
-                app.Log.Multithread = false;
+                Assert.EndsWith("a line written before the window opened", text.Lines.Last(l => l != ""));
                 app.Log.WriteLine("a line for the log page");
                 Ui.Field<Button>(log, "btnRefresh").PerformClick();
-                Assert.EndsWith("a line for the log page", Ui.Field<TextBox>(log, "txtLog").Lines.Last(l => l != ""));
+                Assert.EndsWith("a line for the log page", text.Lines.Last(l => l != ""));
                 Ui.Field<Button>(log, "btnClear").PerformClick();
-                Assert.Empty(Ui.Field<TextBox>(log, "txtLog").Lines.Where(l => l != ""));
+                Assert.Empty(text.Lines.Where(l => l != ""));
                 Assert.Empty(app.Log.ReadAllLines());
             });
         }

@@ -485,6 +485,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
          
             logControl = new LogControl();
             logControl.Init(app);
+            logControl.RefreshLog();
            
             navigationControl.Items.Add(new NavigationItem(Resources.strNavFolders, Resources.folders24, foldersControl));
             navigationControl.Items.Add(new NavigationItem(Resources.strNavProfiles, Resources.profiles_preferences, profilesControl));
