@@ -22,7 +22,7 @@ namespace PDF2CADDYTIFF.Tests
         readonly string root = TestFiles.NewFolder();
         CM_PDF2CADDYTIFFApp app;
 
-        string ConfigPath { get { return Path.Combine(root, "PDF2CADDYTIFF.xml"); } }
+        string ConfigPath { get { return TestFiles.ConfigPath(root); } }
 
         CM_PDF2CADDYTIFFApp CreateApp()
         {

@@ -21,6 +21,14 @@ namespace PDF2CADDYTIFF.Tests
         }
 
         /// <summary>
+        /// The config file of a test folder, named as the service names its own.
+        /// </summary>
+        public static string ConfigPath(string root)
+        {
+            return Path.Combine(root, "PDF2CADDYTIFF.xml");
+        }
+
+        /// <summary>
         /// Writes a config whose folders and profiles lie in the test folder, then builds the app on
         /// it as the service does.
         /// </summary>
@@ -31,9 +39,8 @@ namespace PDF2CADDYTIFF.Tests
             config.InputFolder = Path.Combine(root, "Input");
             config.OutputFolder = Path.Combine(root, "Output");
             config.ErrorFolder = Path.Combine(root, "Error");
-            string configPath = Path.Combine(root, "PDF2CADDYTIFF.xml");
-            config.Save(configPath);
-            CM_PDF2CADDYTIFFApp app = new CM_PDF2CADDYTIFFApp(configPath);
+            config.Save(ConfigPath(root));
+            CM_PDF2CADDYTIFFApp app = new CM_PDF2CADDYTIFFApp(ConfigPath(root));
             app.InitServerPort(8866);
             return app;
         }

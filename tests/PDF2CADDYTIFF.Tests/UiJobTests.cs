@@ -153,7 +153,7 @@ namespace PDF2CADDYTIFF.Tests
                 Assert.Empty(Ui.Messages);
             });
             CM_PDF2CADDYTIFFConfig saved = new CM_PDF2CADDYTIFFConfig();
-            saved.Load(Path.Combine(root, "PDF2CADDYTIFF.xml"));
+            saved.Load(TestFiles.ConfigPath(root));
             Assert.Equal(Path.Combine(root, "Other"), saved.OutputFolder);
             Assert.Equal("Default", saved.DefaultProfile);
             Assert.Equal(64, saved.MaxLogSizeKB);
@@ -280,7 +280,7 @@ namespace PDF2CADDYTIFF.Tests
                 Ui.Answering(() => Ui.Call(form, "SaveSettings"), new DialogResult[0]);
             });
             CM_PDF2CADDYTIFFConfig saved = new CM_PDF2CADDYTIFFConfig();
-            saved.Load(Path.Combine(root, "PDF2CADDYTIFF.xml"));
+            saved.Load(TestFiles.ConfigPath(root));
             Assert.Equal(1, saved.MonitoringMode);
             Assert.Equal(20, saved.MaxFilesToRead);
             Assert.Equal(3, saved.NrFolderThreads);
