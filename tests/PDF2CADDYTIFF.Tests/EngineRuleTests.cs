@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
+using BitMiracle.LibTiff.Classic;
 using CM_PDF2CADDYTIFF;
 using NETCommon.Logging;
 using Tiff2RalletecTiff;
@@ -150,6 +151,34 @@ namespace PDF2CADDYTIFF.Tests
                 Assert.True(processing.ProcessFile(pdf));
                 Assert.False(processing.IsError);
                 Assert.True(File.Exists(Path.Combine(output, expected, "00000001.tif")));
+            }
+        }
+
+        [Fact]
+        public void PagesRenderedAt600DpiAreTaggedWithTheResolutionOfTheirPixels()
+        {
+            // BetterQuality halves the render once, and SmallerFiles then leaves it alone; with
+            // neither the page keeps 600 dpi.
+            foreach (bool halved in new[] { true, false })
+            {
+                ConverterProfile profile = new ConverterProfile();
+                profile.ConversionPdf2ImageDpi = 600;
+                profile.BetterQuality = profile.SmallerFiles = halved;
+                profile.CreateProfile("dpi" + halved);
+                string pdf = Path.Combine(root, "dpi.pdf");
+                TestFiles.WritePdf(pdf, 1);
+                ProcessingFiles processing = new ProcessingFiles();
+                processing.Log = new LogFile(root, "test.log");
+                processing.OutputFolder = Path.Combine(root, "Output");
+                processing.ErrorFolder = Directory.CreateDirectory(Path.Combine(root, "Error")).FullName;
+                processing.DefaultProfile = "dpi" + halved;
+                processing.ProcessFile(pdf);
+                string page = Path.Combine(root, "Output", halved ? "dpi" : "dpi_01", "00000001.tif");
+                using (Tiff tiff = Tiff.Open(page, "r"))
+                {
+                    Assert.Equal(halved ? 2480 : 4958, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
+                    Assert.Equal(halved ? 300f : 600f, tiff.GetField(TiffTag.XRESOLUTION)[0].ToFloat());
+                }
             }
         }
 

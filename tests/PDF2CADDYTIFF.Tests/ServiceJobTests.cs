@@ -104,12 +104,14 @@ namespace PDF2CADDYTIFF.Tests
         }
 
         [Fact]
-        public void FileThatIsNotAPdfIsLoggedRemovedAndTheNextFileStillConverts()
+        public void FileThatIsNotAPdfIsLoggedMovedToTheErrorFolderAndTheNextFileStillConverts()
         {
             CreateApp().Start();
             string bad = Path.Combine(root, "Input", "broken.pdf");
             File.WriteAllText(bad, "this is not a PDF");
             WaitFor(() => !File.Exists(bad));
+            Assert.Equal("this is not a PDF", File.ReadAllText(Path.Combine(app.Config.ErrorFolder, "broken.pdf")));
+            WaitFor(() => app.Errors == 1);
             string good = Path.Combine(root, "Input", "next.pdf");
             TestFiles.WritePdf(good, 1);
 

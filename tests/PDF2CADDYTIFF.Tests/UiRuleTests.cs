@@ -72,6 +72,22 @@ namespace PDF2CADDYTIFF.Tests
                     Assert.Equal("The Default profile cannot be renamed.", Ui.Messages.Single());
                     Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
                 }
+
+                // Nor may it take another profile's name, and a rename whose save fails keeps the
+                // profile and the dialog open.
+                new ConverterProfile().CreateProfile("Plan");
+                Directory.CreateDirectory(Path.Combine(root, "Profiles", "Taken.xml"));
+                using (ProfileSettings dialog = new ProfileSettings(false, true, new[] { "Default", "Plan" }, "Plan"))
+                {
+                    dialog.Show();
+                    dialog.TextProfileName = "default";
+                    Assert.Equal("A profile with this name already exists. Please type a different profile name.", Check(dialog));
+                    dialog.TextProfileName = "Taken";
+                    Ui.Answering(() => ((Button)dialog.Controls.Find("btnOK", true).Single()).PerformClick(), new DialogResult[0]);
+                    Assert.StartsWith("Cannot save the profile Taken", Ui.Messages.Single());
+                    Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+                    Assert.True(File.Exists(Path.Combine(root, "Profiles", "Plan.xml")));
+                }
             });
         }
 

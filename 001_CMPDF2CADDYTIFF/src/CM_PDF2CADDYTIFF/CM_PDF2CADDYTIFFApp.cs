@@ -161,6 +161,8 @@ namespace CM_PDF2CADDYTIFF
         void ProcessingFunction(FolderMonitor monitoredFolder, String pdfFilePath)
         {
             ProcessingFiles processing = new ProcessingFiles ();
+            // Stop drops the fields while a slow worker may still run, so this call keeps its own.
+            ParallelProcessing parallel = this.parallel;
             bool success = false;
             try
             {
@@ -207,7 +209,7 @@ namespace CM_PDF2CADDYTIFF
                 }
                 // The total is recalculated as files still waiting plus files in progress, not as
                 // a running sum.
-                totalFiles = folderMonitor.GetFileCount() + parallel.GetRunningThreads();
+                totalFiles = monitoredFolder.GetFileCount() + parallel.GetRunningThreads();
                 RemotingObject.ProcessedFiles = processedFiles;
                 RemotingObject.TotalFiles = totalFiles;
             }
@@ -280,6 +282,7 @@ namespace CM_PDF2CADDYTIFF
                 RemotingObject.StopRemoting();
             }
             catch { }
+            RemotingObject.GetStatisticsEvent -= new EventHandler(RemotingObject_GetStatisticsEvent);
 
             
             {

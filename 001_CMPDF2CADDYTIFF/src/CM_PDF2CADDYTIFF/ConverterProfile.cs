@@ -432,10 +432,11 @@ namespace CM_PDF2CADDYTIFF
 
             if (settings.HasAttribute(strTiffCompresion))
             {
-                // Only this exact value is read back. Any other stored compression leaves the
+                // Any compression name the SDK knows is read back. An unknown name leaves the
                 // current field value in place.
-                if (settings.Attributes[strTiffCompresion].Value == "TiffCompressionCCITT4")
-                    tiffCompresion = GdPicture9.TiffCompression.TiffCompressionCCITT4;
+                GdPicture9.TiffCompression compression;
+                if (Enum.TryParse(settings.Attributes[strTiffCompresion].Value, out compression))
+                    tiffCompresion = compression;
             }
 
             if (settings.HasAttribute(strDeleteInput))

@@ -273,13 +273,16 @@ namespace CM_PDF2CADDYTIFF
                                 // Convert the Bitmap to GdPictureImage
                                 oimageToTiff = oGdPictureImaging.CreateGdPictureImageFromBitmap(outBMP);
                                 //In case the pdf->tiff conversion was done to 600 dpi, scale the image before saving if SmallerFiles option is selected
-                                if(converterProfile.ConversionPdf2ImageDpi==600 && converterProfile.SmallerFiles)
+                                if(ouput_dpi==600 && converterProfile.SmallerFiles)
+                                {
                                     oGdPictureImaging.Resize(oimageToTiff, oGdPictureImaging.GetWidth(oimageToTiff)/2, 
                                         oGdPictureImaging.GetHeight(oimageToTiff)/2, InterpolationMode.NearestNeighbor);
+                                    ouput_dpi = 300;
+                                }
 
-                                // Save to a TIFF file with 300 DPI
-                                oGdPictureImaging.SetHorizontalResolution(oimageToTiff, 300);
-                                oGdPictureImaging.SetVerticalResolution(oimageToTiff, 300);
+                                // Save to a TIFF file with the DPI of its pixels
+                                oGdPictureImaging.SetHorizontalResolution(oimageToTiff, ouput_dpi);
+                                oGdPictureImaging.SetVerticalResolution(oimageToTiff, ouput_dpi);
 
                                 //GDPicture Watermark functionality
                                 if(!Test())
@@ -332,7 +335,8 @@ namespace CM_PDF2CADDYTIFF
                                 // released on every page.
                                 oGdPictureImaging.ReleaseGdPictureImage(oimageToTiff);
                                 oGdPictureImaging.ReleaseGdPictureImage(oimageWhite);
-                                outBMP.Dispose();
+                                if (outBMP != null)
+                                    outBMP.Dispose();
                             }
                         }
 

@@ -121,7 +121,7 @@ namespace CM_PDF2CADDYTIFF
         }
 
         /// <summary>
-        /// Set on a missing input or a failed drawing-system conversion and never cleared, so it
+        /// Set on a missing input or a failed or throwing conversion and never cleared, so it
         /// reports whether any failure occurred on this instance.
         /// </summary>
         bool isError = false;
@@ -132,8 +132,8 @@ namespace CM_PDF2CADDYTIFF
 
         /// <summary>
         /// Returns false when the file is locked, missing or processing was cancelled; returns true
-        /// otherwise, even if a conversion step threw. The caller must check IsError separately to
-        /// tell success from failure.
+        /// otherwise, even if a conversion step failed. The caller must check IsError separately to
+        /// tell success from failure. A failed PDF is moved to the error folder.
         /// </summary>
         public Boolean ProcessFile (string pdfPath)
         {
@@ -158,7 +158,7 @@ namespace CM_PDF2CADDYTIFF
             log.WriteLine (Properties.Resources.strPDFFile + " {0}", pdfPath);
 
             // Cancellation is checked between stages so that a stop request ends the work before
-            // the next costly step. Only this first exit closes the thread log.
+            // the next costly step.
             if (parallelProcessing.CancellationPending)
             {
                 log.WriteLine (Properties.Resources.strProcessingCanceled);
@@ -172,6 +172,7 @@ namespace CM_PDF2CADDYTIFF
                 isError = true;
                 log.WriteLine (Properties.Resources.strThePDFFile + " '{0}' " + Properties.Resources.strDoesNotExist, pdfPath);
                 log.WriteLine (Properties.Resources.strEndProcessing);
+                log.EndThreadLog ();
                 return false;
             }
 
@@ -179,6 +180,7 @@ namespace CM_PDF2CADDYTIFF
             {
                 log.WriteLine (Properties.Resources.strProcessingCanceled);
                 log.WriteLine (Properties.Resources.strEndProcessing);
+                log.EndThreadLog ();
                 return false;
             }
 
@@ -243,9 +245,7 @@ namespace CM_PDF2CADDYTIFF
                 }
                 log.WriteLine (Properties.Resources.strPDFConvertedTIFF + " {0}.", tifFiles);
 
-                // A false return is counted as an error. Exceptions, by contrast, are only logged
-                // and leave isError false, so they count neither as errors nor as failures to the
-                // caller.
+                // A false return is counted as an error, and so is any exception below.
                 if (!tiffToCaddy.ConvertToCADDYTIFF (pdfaToTif.TiffPaths))
                 {
                     isError = true;
@@ -259,14 +259,17 @@ namespace CM_PDF2CADDYTIFF
             }
             catch (ConvertPDFAToTIFFException ex)
             {
+                isError = true;
                 log.WriteLine (Properties.Resources.strError1 + " {0}.", ex.Message);
             }
             catch (ConvertTIFFToCADDYException ex)
             {
+                isError = true;
                 log.WriteLine (Properties.Resources.strError1 + " {0}.", ex.Message);
             }
             catch (Exception ex)
             {
+                isError = true;
                 log.WriteLine (Properties.Resources.strError1 + " {0}.", ex.Message);
             }
 
@@ -274,13 +277,21 @@ namespace CM_PDF2CADDYTIFF
             {
                 log.WriteLine (Properties.Resources.strProcessingCanceled);
                 log.WriteLine (Properties.Resources.strEndProcessing);
+                log.EndThreadLog ();
                 return false;
             }
 
-            // Archiving
+            // Archiving; a failed PDF goes to the error folder instead, so it is kept and not
+            // processed again.
             try
             {
-                ArchiveDeleteFiles (pdfPath, pdfaToTif.TiffPaths);
+                if (isError)
+                {
+                    File.Copy (pdfPath, Path.Combine (errorFolder, Path.GetFileName (pdfPath)), true);
+                    File.Delete (pdfPath);
+                }
+                else
+                    ArchiveDeleteFiles (pdfPath, pdfaToTif.TiffPaths);
             }
             catch (Exception ex)
             {

@@ -138,9 +138,9 @@ namespace CM_PDF2CADDYTIFF
                     }
                 }
             }
-            // A duplicate is rejected only for a new profile, because an edited profile's own name
-            // is already in names.
-            if (duplicateNAme && this.newProfile)
+            // A duplicate is rejected for a new profile, and for an edited one unless it is its own
+            // name, which is already in names.
+            if (duplicateNAme && (this.newProfile || currentProfile.ToLower() != selectedprofile.ToLower()))
             {
                 Utils.DisplayMessage(Resources.strTypeDifferentProfilename);
                 this.textProfileName.Focus();
@@ -234,18 +234,24 @@ namespace CM_PDF2CADDYTIFF
                 {
                     this.Profile.SaveXML(xmldoc, root);
                 }
-                // On rename the old file is removed so only one file remains. File.Delete does not
-                // throw when that file is absent.
-                if (currentProfile != this.TextProfileName)
+                // On rename the old file is removed so only one file remains: after the new one is
+                // written, so a failed save loses nothing, or before it on a change of case only,
+                // since where names ignore case both name the same file. File.Delete does not throw
+                // when that file is absent.
+                bool sameFile = currentProfile.ToLower() == this.TextProfileName.ToLower();
+                if (currentProfile != this.TextProfileName && sameFile)
+                    File.Delete(Path.Combine(ConverterProfile.profilesFolder, currentProfile + ".xml"));
+                xmldoc.Save(Path.Combine(ConverterProfile.profilesFolder , this.TextProfileName + ".xml"));
+                if (!sameFile)
                 {
                     File.Delete( Path.Combine(ConverterProfile.profilesFolder ,currentProfile + ".xml"));
                 }
-                xmldoc.Save(Path.Combine(ConverterProfile.profilesFolder , this.TextProfileName + ".xml"));
             }
             catch (Exception ex)
             {
-                // The error is only reported, and the dialog still closes with OK.
+                // The error is reported and the dialog stays open, so nothing counts as saved.
                 Utils.DisplayError(Properties.Resources.strCanNotSaveProfile + " " + this.TextProfileName + " - ", ex);
+                return false;
             }
 
             return true;
