@@ -76,15 +76,15 @@ namespace NETRemoting.Core
         /// </summary>
         public static void StartRemoting()
         {
+            // A second start without StopRemoting is refused, since the port and channel are
+            // already registered; the running channel is left as it is.
+            if (channel != null)
+            {
+                throw new InvalidOperationException(Properties.Resources.strAlreadyStarted);
+            }
+
             try
             {
-                // A second start without StopRemoting is refused, since the port and channel are
-                // already registered.
-                if (channel != null)
-                {
-                    throw new InvalidOperationException(Properties.Resources.strAlreadyStarted);
-                }
-
                 string url = ObjectUri;
 
                 IDictionary channelProperties = new Hashtable();

@@ -126,6 +126,8 @@ namespace PDF2CADDYTIFF.Tests
             string pdf = Path.Combine(root, "Input", "stats.pdf");
             TestFiles.WritePdf(pdf, 1);
 
+            // A second start is refused and leaves the running channel open.
+            Assert.Throws<InvalidOperationException>(() => NETRemoting.Core.RemotingObject.StartRemoting());
             int total = -1, processed = 0, errors = -1;
             string current = null;
             CM_PDF2CADDYTIFFApp client = new CM_PDF2CADDYTIFFApp(Path.Combine(root, "client", "client.xml"));
