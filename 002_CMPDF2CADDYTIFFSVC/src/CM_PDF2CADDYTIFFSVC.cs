@@ -48,9 +48,10 @@ namespace CM_PDF2CADDYTIFFSVC
             }
             catch (Exception ex)
             {
-                // Only the message is logged, and the service still reports as started, so a
-                // failed startup leaves the service running with no engine.
+                // The message is logged and the error passed on, so the service fails to start
+                // instead of running with no engine.
                 EventLog.WriteEntry(ex.Message);
+                throw;
             }
         }
 
