@@ -1187,9 +1187,9 @@ namespace Tiff2RalletecTiff
                     return false;
 
                 //COUNTS-------------------------------------
-                if (e.type == (ushort)TIFF_Type.TIFF_SHORT)
+                if (ec.type == (ushort)TIFF_Type.TIFF_SHORT)
                 {
-                    e.GetUInt16Values(ref ofcs, flags);
+                    ec.GetUInt16Values(ref ofcs, flags);
                     if (ofcs != null)
                     {
                         u32poscount = new uint[ofcs.Length];
@@ -1199,9 +1199,9 @@ namespace Tiff2RalletecTiff
                         }
                     }
                 }
-                else if (e.type == (ushort)TIFF_Type.TIFF_LONG)
+                else if (ec.type == (ushort)TIFF_Type.TIFF_LONG)
                 {
-                    e.GetUInt32Values(ref u32poscount, flags);
+                    ec.GetUInt32Values(ref u32poscount, flags);
                 }
                 if (u32poscount == null)
                     return false;
