@@ -460,7 +460,7 @@ namespace Tiff2RalletecTiff
                             if (v != 2)
                             {
                                 entry.type = 3;
-                                entry.valOffset.val = (ushort)0;
+                                entry.valOffset.val = (ushort)2;
                             }
                         }
                         if (entry.tag == 259) // Compression
