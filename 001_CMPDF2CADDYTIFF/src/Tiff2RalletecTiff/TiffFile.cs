@@ -1421,8 +1421,9 @@ namespace Tiff2RalletecTiff
             {
                 if (count == 1)
                 {
-
-                    val = (UInt16)(value);
+                    // A big-endian SHORT fills the field's first two bytes, so its value is the
+                    // high half.
+                    val = (UInt16)(flags[0] == 'M' ? value >> 16 : value);
                     isOffset = false;
                 }
                 else

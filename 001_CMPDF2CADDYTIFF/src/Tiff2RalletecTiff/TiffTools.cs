@@ -237,6 +237,14 @@ namespace Tiff2RalletecTiff
                 b10 = TiffUtils.LoHiByte(offset, 2);
                 b11 = TiffUtils.LoHiByte(offset, 3);
             }
+            // A big-endian SHORT value fills the field's first two bytes, high byte first.
+            if (offset == 0 && type == TiffConstants.TIFF_SHORT && flags[0] == TiffConstants.TIFF_MOTOROLA)
+            {
+                b11 = b9;
+                b10 = b8;
+                b9 = 0;
+                b8 = 0;
+            }
             if (flags[0] == TiffConstants.TIFF_INTEL)
             {
                 entryBytes[0] = b0;
