@@ -54,9 +54,9 @@ namespace Tiff2RalletecTiff
         }
 
         /// <summary>
-        /// Quick test for whether ToCaddy can produce a compliant file. It only rejects on the page
-        /// size, a compression above 4, or T4Options with bits above bit 0 set. All other tags are
-        /// corrected later when writing.
+        /// Quick test for whether ToCaddy can produce a compliant file. It only rejects a page in
+        /// several strips, the page size, a compression above 4, or T4Options with bits above bit 0
+        /// set. All other tags are corrected later when writing.
         /// </summary>
         public bool CanObtainCaddy()
         {
@@ -70,11 +70,11 @@ namespace Tiff2RalletecTiff
                     uint v = 0;
                     entry.valOffset.ValUIn32(ref v);
 
-                    // A multi-strip page returns true at once, so the size and compression of that
-                    // page and of every later page are not examined.
+                    // A multi-strip page is rejected, because ToCaddy leaves its strip offsets and
+                    // image data out of the written file.
                     if (entry.tag == 273 && entry.count > 1)
                     {
-                        return true;
+                        return false;
                     }
                     if (entry.tag == 257)
                     {
