@@ -105,7 +105,8 @@ namespace Tiff2RalletecTiff
                             TiffEntry ent = page.Entry(292);
 
                             uint option = 0;
-                            ent.valOffset.ValUIn32(ref option);
+                            if (ent != null)
+                                ent.valOffset.ValUIn32(ref option);
                             // For Group 3, values 0 and 1 are accepted. Any higher value means a
                             // bit other than bit 0 is set, and the page is rejected.
                             if (option > 1)
@@ -926,6 +927,15 @@ namespace Tiff2RalletecTiff
                             case 3:
                                 {
                                     TiffEntry entry_planar = page.Entry(292);
+                                    if (entry_planar == null)
+                                    {
+                                        if (caddyErrors == null)
+                                            return false;
+                                        CaddyError error = new CaddyError();
+                                        error.SetMissingError(num_page);
+                                        caddyErrors.Add(error);
+                                        break;
+                                    }
                                     if (entry_planar.count > 1)
                                     {
                                         if (caddyErrors == null)
@@ -950,6 +960,15 @@ namespace Tiff2RalletecTiff
                             case 2:
                                 {
                                     TiffEntry entry_planar = page.Entry(292);
+                                    if (entry_planar == null)
+                                    {
+                                        if (caddyErrors == null)
+                                            return false;
+                                        CaddyError error = new CaddyError();
+                                        error.SetMissingError(num_page);
+                                        caddyErrors.Add(error);
+                                        break;
+                                    }
                                     if (entry_planar.count > 1)
                                     {
                                         if (caddyErrors == null)
