@@ -209,5 +209,47 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Contains(errors, e => e.err.StartsWith("Invalid dimensions for page: 1000x1000"));
             Assert.False(file.CanObtainCaddy());
         }
+
+        [Fact]
+        public void ToCaddyRewritesOrdinaryA4PagesAndRefusesAPageInSeveralStrips()
+        {
+            // A centimetre resolution unit and a big-endian file.
+            TestFiles.WriteG4Tiff(Path.Combine(root, "cm.tif"), 2480, 3508, unit: ResUnit.CENTIMETER);
+            TestFiles.WriteG4Tiff(Path.Combine(root, "mm.tif"), 2480, 3508, "wb");
+            foreach (string name in new[] { "cm", "mm" })
+            {
+                TiffFile page = new TiffFile();
+                Assert.True(page.Open(Path.Combine(root, name + ".tif")));
+                string output = Path.Combine(root, name + "-caddy.tif");
+                Assert.True(page.ToCaddy(output), name);
+
+                TiffFile caddy = new TiffFile();
+                Assert.True(caddy.Open(output));
+                List<CaddyError> errors = new List<CaddyError>();
+                Assert.True(caddy.IsCaddy(ref errors), name + ": " + string.Join("; ", errors.ConvertAll(e => e.GetFullError())));
+                using (Tiff tiff = Tiff.Open(output, "r"))
+                    Assert.Equal((int)ResUnit.INCH, tiff.GetField(TiffTag.RESOLUTIONUNIT)[0].ToInt());
+            }
+
+            // Group 3 and CCITT RLE pages without T4Options are reported, and ToCaddy does not throw.
+            foreach (Compression compression in new[] { Compression.CCITTFAX3, Compression.CCITTRLE })
+            {
+                string ccitt = Path.Combine(root, compression + ".tif");
+                TestFiles.WriteG4Tiff(ccitt, 2480, 3508, compression: compression);
+                TiffFile page = new TiffFile();
+                Assert.True(page.Open(ccitt));
+                List<CaddyError> errors = new List<CaddyError>();
+                Assert.False(page.IsCaddy(ref errors));
+                Assert.Null(Record.Exception(() => page.ToCaddy(Path.Combine(root, compression + "-caddy.tif"))));
+            }
+
+            // A page in several strips is refused, as ToCaddy cannot write its strips.
+            string strips = Path.Combine(root, "strips.tif");
+            TestFiles.WriteG4Tiff(strips, 2480, 3508, rowsPerStrip: 1000);
+            TiffFile multi = new TiffFile();
+            Assert.True(multi.Open(strips));
+            Assert.False(multi.ToCaddy(Path.Combine(root, "strips-caddy.tif")));
+            Assert.False(File.Exists(Path.Combine(root, "strips-caddy.tif")));
+        }
     }
 }

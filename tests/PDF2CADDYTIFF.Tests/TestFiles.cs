@@ -107,22 +107,23 @@ namespace PDF2CADDYTIFF.Tests
 
         /// <summary>
         /// Writes a white 1-bit CCITT G4 page of width x height pixels at 300 dpi with a black bar,
-        /// in LibTiff's own layout (no Orientation, FillOrder or NewSubfileType tags).
+        /// in LibTiff's own layout (no Orientation, FillOrder or NewSubfileType tags). Mode "wb"
+        /// writes it big-endian; the compression, rows per strip and resolution unit may differ.
         /// </summary>
-        public static void WriteG4Tiff(string path, int width, int height)
+        public static void WriteG4Tiff(string path, int width, int height, string mode = "w", Compression compression = Compression.CCITTFAX4, int rowsPerStrip = 0, ResUnit unit = ResUnit.INCH)
         {
-            using (Tiff tiff = Tiff.Open(path, "w"))
+            using (Tiff tiff = Tiff.Open(path, mode))
             {
                 tiff.SetField(TiffTag.IMAGEWIDTH, width);
                 tiff.SetField(TiffTag.IMAGELENGTH, height);
                 tiff.SetField(TiffTag.BITSPERSAMPLE, 1);
                 tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-                tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
+                tiff.SetField(TiffTag.COMPRESSION, compression);
                 tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
                 tiff.SetField(TiffTag.XRESOLUTION, 300.0);
                 tiff.SetField(TiffTag.YRESOLUTION, 300.0);
-                tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
-                tiff.SetField(TiffTag.ROWSPERSTRIP, height);
+                tiff.SetField(TiffTag.RESOLUTIONUNIT, unit);
+                tiff.SetField(TiffTag.ROWSPERSTRIP, rowsPerStrip > 0 ? rowsPerStrip : height);
                 byte[] row = new byte[(width + 7) / 8];
                 for (int y = 0; y < height; y++)
                 {
