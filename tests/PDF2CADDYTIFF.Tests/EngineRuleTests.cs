@@ -251,5 +251,20 @@ namespace PDF2CADDYTIFF.Tests
             Assert.False(multi.ToCaddy(Path.Combine(root, "strips-caddy.tif")));
             Assert.False(File.Exists(Path.Combine(root, "strips-caddy.tif")));
         }
+
+        [Fact]
+        public void CompleteNeededInsertsEveryMissingRequiredTagInTagOrder()
+        {
+            TiffPage page = new TiffPage();
+            page.neededTags.FillNeeded();
+            foreach (ushort tag in new ushort[] { 256, 257, 258, 259, 262, 277, 278, 279, 282, 283 })
+            {
+                page.entries.Add(new TiffEntry { tag = tag });
+                page.neededTags.SetTag(tag);
+            }
+
+            Assert.Equal(5, page.CompleteNeeded());
+            Assert.Equal(new ushort[] { 254, 256, 257, 258, 259, 262, 266, 273, 274, 277, 278, 279, 282, 283, 296 }, page.entries.ConvertAll(e => e.tag));
+        }
     }
 }

@@ -64,10 +64,11 @@ namespace Tiff2RalletecTiff
 		{
 			caddyRequirement a_req;
 			// Loops until every missing required tag below this entry's tag is queued; each found
-			// one is marked present so the next call moves on.
+			// one is marked present so the next call moves on. The last entry also queues those
+			// above its tag, to go after it.
 			do
 			{
-				a_req = GetPreviousNeeded(a_entry.tag);
+				a_req = GetPreviousNeeded(i == entries.Count - 1 ? ushort.MaxValue : a_entry.tag);
 				if(a_req.tag!= 0)
 				{
 					if(a_req.existInPage == false )
@@ -80,7 +81,8 @@ namespace Tiff2RalletecTiff
 							addEntry.count = a_req.count;
 						a_req.existInPage = true;
 						new_el.Add(addEntry);
-						intNew.Add(i);
+						intNew.Add(a_req.tag < a_entry.tag ? i : i + 1);
+						continue;
 					}
 					else
 						continue;

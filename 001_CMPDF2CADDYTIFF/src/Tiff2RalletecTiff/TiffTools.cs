@@ -448,6 +448,8 @@ namespace Tiff2RalletecTiff
             a_req.description = "FillOrder";
             a_req.value = new MyObject((UInt16)1);
             needed_tags.Add(a_req);
+            // Orientation and FillOrder come last above, so the list is sorted into tag order.
+            needed_tags.Sort((x, y) => x.tag.CompareTo(y.tag));
 
         }
         public caddyRequirement GetTag(ushort atag)
