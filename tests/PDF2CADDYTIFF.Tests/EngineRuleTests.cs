@@ -266,5 +266,12 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Equal(5, page.CompleteNeeded());
             Assert.Equal(new ushort[] { 254, 256, 257, 258, 259, 262, 266, 273, 274, 277, 278, 279, 282, 283, 296 }, page.entries.ConvertAll(e => e.tag));
         }
+
+        [Fact]
+        public void GetStringDecodesAnAsciiValue()
+        {
+            TiffEntry entry = new TiffEntry { multi_values = System.Text.Encoding.ASCII.GetBytes("PDF2CADDYTIFF\0") };
+            Assert.Equal("PDF2CADDYTIFF", entry.GetString());
+        }
     }
 }

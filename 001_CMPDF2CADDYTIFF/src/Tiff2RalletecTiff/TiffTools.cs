@@ -95,7 +95,8 @@ namespace Tiff2RalletecTiff
         {
             if (multi_values == null)
                 return "";
-            return multi_values.ToString();
+            // ASCII values end in a NUL, which is not part of the text.
+            return System.Text.Encoding.ASCII.GetString(multi_values).TrimEnd('\0');
         }
         /// <summary>
         /// Overwrites an 8-byte RATIONAL with newVal/1; any other length is refused.
