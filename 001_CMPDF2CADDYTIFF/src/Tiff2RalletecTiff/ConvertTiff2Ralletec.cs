@@ -36,12 +36,14 @@ namespace Tiff2RalletecTiff
                 if (input == null)
                 {
                     MessageBox.Show("Could not open incoming image."); 
+                    File.Delete(temp_file);
                     return false;
                 }
 
                 if (input.IsTiled())
                 {
                     MessageBox.Show("Could not process tiled image.");
+                    File.Delete(temp_file);
                     return false;
                 }
 
@@ -67,10 +69,11 @@ namespace Tiff2RalletecTiff
             //read the header tifftag and compare the ident
             TiffFile tiffFile = new TiffFile();
             // The result is true even when the file is already CADDY, in which case tiff_out is
-            // not written, and false when ToCaddy refuses the page. The temporary file is never
-            // deleted.
+            // not written, and false when ToCaddy refuses the page. The temporary file is deleted
+            // before each return.
             if (tiffFile.Open(temp_file) == false)
             {
+                File.Delete(temp_file);
                 return false;
             }
 
@@ -81,6 +84,7 @@ namespace Tiff2RalletecTiff
                 ret = tiffFile.ToCaddy(tiff_out);
    
             tiffFile.Close();
+            File.Delete(temp_file);
             return ret;
 
             
