@@ -193,9 +193,8 @@ namespace Tiff2RalletecTiff
                 
             }
             if (znam == 0) return false; // can't divide by zero
-            // Int64 division happens before the float assignment, so the fraction is dropped:
-            // 600/7 gives 85, not 85.71.
-            val = chisl / znam;
+            // The division is done in double, so the fraction is kept: 600/7 gives 85.71.
+            val = (float)((double)chisl / znam);
             return true;
         }
         /// <summary>
