@@ -1337,13 +1337,13 @@ namespace Tiff2RalletecTiff
             if ((TIFF_Type)type == TIFF_Type.TIFF_BYTE || (TIFF_Type)type == TIFF_Type.TIFF_SBYTE || (TIFF_Type)type == TIFF_Type.TIFF_UNDEFINED || (TIFF_Type)type == TIFF_Type.TIFF_ASCII)
                 l_case_ASCII = (ulong)count;
 
-            if ((TIFF_Type)type == TIFF_Type.TIFF_SHORT || (TIFF_Type)type == TIFF_Type.TIFF_SSHORT || (TIFF_Type)type == TIFF_Type.TIFF_DOUBLE)
+            if ((TIFF_Type)type == TIFF_Type.TIFF_SHORT || (TIFF_Type)type == TIFF_Type.TIFF_SSHORT)
                 l_case_ASCII = 2UL * count;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_LONG || (TIFF_Type)type == TIFF_Type.TIFF_SLONG || (TIFF_Type)type == TIFF_Type.TIFF_FLOAT)
                 l_case_ASCII = 4UL * count;
 
-            if ((TIFF_Type)type == TIFF_Type.TIFF_RATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_SRATIONAL)
+            if ((TIFF_Type)type == TIFF_Type.TIFF_RATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_SRATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_DOUBLE)
                 l_case_ASCII = 8UL * count;
 
             bool canRead = tiffFile.CanRead;
