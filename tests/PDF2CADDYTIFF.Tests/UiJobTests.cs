@@ -270,10 +270,22 @@ namespace PDF2CADDYTIFF.Tests
         [Fact]
         public void ProcessingOptionsAreKeptInTheConfig()
         {
+            app = TestFiles.CreateApp(root);
+            app.Config.ParalellProcessing = false;
             ShowMainForm();
             Ui.Run(() =>
             {
                 ProcessingOptionsControl processing = Ui.Field<ProcessingOptionsControl>(form, "processingControl");
+                // Parallel processing shows as stored, and its box turns the thread options on and off.
+                CheckBox parallel = Ui.Field<CheckBox>(processing, "chkParalellProcessing");
+                GroupBox threads = Ui.Field<GroupBox>(processing, "groupParalellProcessing");
+                Assert.False(parallel.Checked);
+                Assert.False(threads.Enabled);
+                parallel.Checked = true;
+                Assert.True(threads.Enabled);
+                parallel.Checked = false;
+                Assert.False(parallel.Checked);
+                Assert.False(threads.Enabled);
                 Ui.Field<ComboBox>(processing, "cmbMonitoringMode").SelectedIndex = 1;
                 Ui.Field<NumericUpDown>(processing, "updMaxFilesToRead").Value = 20;
                 Ui.Field<NumericUpDown>(processing, "updFolders").Value = 3;
@@ -284,6 +296,7 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Equal(1, saved.MonitoringMode);
             Assert.Equal(20, saved.MaxFilesToRead);
             Assert.Equal(3, saved.NrFolderThreads);
+            Assert.False(saved.ParalellProcessing);
         }
 
         [Fact]

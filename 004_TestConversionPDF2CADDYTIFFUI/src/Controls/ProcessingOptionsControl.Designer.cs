@@ -114,7 +114,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             this.checkBox1.CheckState = System.Windows.Forms.CheckState.Checked;
             this.checkBox1.Name = "checkBox1";
             this.checkBox1.UseVisualStyleBackColor = true;
-            this.checkBox1.CheckedChanged += new System.EventHandler(this.chkParalellProcessing_CheckedChanged);
+            this.chkParalellProcessing.CheckedChanged += new System.EventHandler(this.chkParalellProcessing_CheckedChanged);
             // 
             // updFolders
             // 

@@ -86,14 +86,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         }
 
         /// <summary>
-        /// Wired in the designer to checkBox1. It enables the group from chkParalellProcessing,
-        /// then leaves that box checked.
+        /// Wired in the designer to chkParalellProcessing. It enables the group from that box,
+        /// then leaves checkBox1 (folder threads) checked.
         /// </summary>
         private void chkParalellProcessing_CheckedChanged(object sender, EventArgs e)
         {
             groupParalellProcessing.Enabled = chkParalellProcessing.Checked;
  
-            chkParalellProcessing.Checked = true;
+            checkBox1.Checked = true;
         }
     }
 }
