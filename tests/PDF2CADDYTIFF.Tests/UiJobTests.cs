@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -184,19 +186,27 @@ namespace PDF2CADDYTIFF.Tests
                 DataGridView grid = Ui.Field<DataGridView>(profiles, "gridProfiles");
                 Func<string[]> names = () => grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["NameColumn"].Value).ToArray();
                 Assert.Equal(new[] { "Default" }, names());
+                // The rows the grid is told to redraw (-1 names none, and the grid refuses it).
+                List<int> redrawn = new List<int>();
+                ((BindingSource)grid.DataSource).ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.ItemChanged) redrawn.Add(e.NewIndex); };
 
-                // New: the dialog proposes "New profile" and saves it on OK.
+                // New: the dialog proposes "New profile" and saves it on OK; Cancel adds nothing.
+                Ui.Answering(() => Ui.Call(profiles, "buttonNewProfile_Click", null, EventArgs.Empty), new DialogResult[0]);
+                Assert.Equal(new[] { "Default" }, names());
+                Assert.Empty(redrawn);
                 Ui.Answering(() => Ui.Call(profiles, "buttonNewProfile_Click", null, EventArgs.Empty), new DialogResult[0],
                     dialog => ((Button)dialog.Controls.Find("btnOK", true).Single()).PerformClick());
                 Assert.Empty(Ui.Messages);
                 Assert.True(File.Exists(Path.Combine(root, "Profiles", "New profile.xml")));
                 Assert.Contains("New profile", names());
+                Assert.Equal(new[] { Array.IndexOf(names(), "New profile") }, redrawn);
 
                 grid.ClearSelection();
                 grid.Rows[0].Selected = true;
                 Ui.Answering(() => Ui.Call(profiles, "btnCopyProfile_Click", null, EventArgs.Empty), new DialogResult[0]);
                 Assert.Empty(Ui.Messages);
                 Assert.True(File.Exists(Path.Combine(root, "Profiles", "Copy of Default.xml")));
+                Assert.Equal(Array.IndexOf(names(), "Copy of Default"), redrawn.Last());
 
                 Ui.Answering(() => Ui.Call(profiles, "buttonDeleteProfile_Click", null, EventArgs.Empty), new DialogResult[0]);
                 Assert.Equal("The Default profile cannot be deleted.", Ui.Messages.Single());

@@ -137,6 +137,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                             newProfile = new ConverterProfile();
                             newProfile.FromFile(settingsForm.TextProfileName);
                             bindingSource.Add(newProfile);
+                            bindingSource.ResetItem(bindingSource.IndexOf(newProfile));
                         }
                         catch (Exception ex)
                         {
@@ -145,8 +146,6 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                     }
                 }
             
-            // Runs even when the dialog is cancelled or creation fails.
-            bindingSource.ResetItem(bindingSource.IndexOf(name));
         }
 
         private void buttonEditProfile_Click(object sender, EventArgs e)
@@ -368,7 +367,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                 ConverterProfile newProfile = new ConverterProfile();
                 newProfile.FromFile(name);
                 bindingSource.Add(newProfile);
-                bindingSource.ResetItem(bindingSource.IndexOf(name));
+                bindingSource.ResetItem(bindingSource.IndexOf(newProfile));
             }
             catch (Exception ex)
             {
