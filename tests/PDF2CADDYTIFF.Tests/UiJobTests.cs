@@ -232,6 +232,17 @@ namespace PDF2CADDYTIFF.Tests
                 oldDefault.FromFile("Default");
                 Assert.False(oldDefault.IsDefault);
 
+                // Deleting a profile that is not the default still leaves one default, in the grid and on disk.
+                grid.EndEdit();
+                grid.ClearSelection();
+                grid.Rows[0].Selected = true;
+                Ui.Answering(() => Ui.Call(profiles, "btnCopyProfile_Click", null, EventArgs.Empty), new DialogResult[0]);
+                grid.ClearSelection();
+                grid.Rows[Array.IndexOf(names(), "Copy of Default")].Selected = true;
+                Ui.Answering(() => Ui.Call(profiles, "buttonDeleteProfile_Click", null, EventArgs.Empty), new[] { DialogResult.Yes });
+                Assert.Single(grid.Rows.Cast<DataGridViewRow>(), r => (bool)r.Cells[0].Value);
+                Assert.Single(ConverterProfile.GetProfiles(), p => p.IsDefault);
+
                 File.Delete(Path.Combine(root, "Profiles", "New profile.xml"));
                 Ui.Call(profiles, "bntRefresh_Click", null, EventArgs.Empty);
                 Assert.Equal(new[] { "Default" }, names());

@@ -215,6 +215,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                         if (cellValue.ToLower() == "default") { index = i; break; }
                     }
                     this.gridProfiles[0, index].Value = true;
+                    // SingleCheck clears the old default, in the grid and in its file.
+                    SingleCheck(new DataGridViewCellEventArgs(0, index));
 
                     // The Default profile is re-saved with IsDefault true so the file matches the
                     // grid, whether or not the deleted profile was the default.
