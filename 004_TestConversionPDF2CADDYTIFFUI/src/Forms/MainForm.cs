@@ -402,7 +402,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                     app.SaveConfig();
                 }
             }
-            catch { }           
+            catch (Exception ex) { Utils.DisplayError("Cannot save the settings - ", ex); }           
         }
 
         void UpdateThings()
