@@ -29,7 +29,9 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                                  {
                                      try
                                      {
-                                         System.Diagnostics.Process.Start(app.Log.LogFilePath);
+                                         using (System.Diagnostics.Process.Start(app.Log.LogFilePath))
+                                         {
+                                         }
                                      }
                                      catch
                                      {

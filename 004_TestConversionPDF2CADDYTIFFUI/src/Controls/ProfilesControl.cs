@@ -53,7 +53,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                 // Sets the initial enabled state of Edit and Delete from the starting selection.
                 gridProfiles_SelectionChanged(null, null);
             }
-            catch { }
+            catch (Exception ex) { Utils.DisplayError("Cannot load the profiles - ", ex); }
         }
 
         private ConverterProfile GetSelectedProfile()
@@ -258,7 +258,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             {
 
                 int columnindex = e.ColumnIndex;
-                if (columnindex == 0)
+                if (columnindex == 0 && e.RowIndex >= 0)
                 {
                     DataGridViewRow raw = gridProfiles.Rows[e.RowIndex];
                     DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)raw.Cells[columnindex];
