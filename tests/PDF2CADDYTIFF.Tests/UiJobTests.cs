@@ -160,6 +160,15 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Equal("Default", saved.DefaultProfile);
             Assert.Equal(64, saved.MaxLogSizeKB);
             Assert.False(saved.EnableLog);
+
+            // A config that cannot be written is reported.
+            File.Delete(TestFiles.ConfigPath(root));
+            Directory.CreateDirectory(TestFiles.ConfigPath(root));
+            Ui.Run(() =>
+            {
+                Ui.Answering(() => Ui.Call(form, "SaveSettings"), new DialogResult[0]);
+                Assert.StartsWith("Cannot save the settings", Ui.Messages.Single());
+            });
         }
 
         [Fact]

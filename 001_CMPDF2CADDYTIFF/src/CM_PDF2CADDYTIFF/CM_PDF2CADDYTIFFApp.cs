@@ -306,14 +306,12 @@ namespace CM_PDF2CADDYTIFF
             ResetCounters();
         }
         
+        /// <summary>
+        /// A failed write is passed on, so the caller can tell that nothing was saved.
+        /// </summary>
         public void SaveConfig()
         {
-            try
-            {
-                config.Save(configPath);
-            }
-            catch
-            { }
+            config.Save(configPath);
         }
 
         #endregion
