@@ -102,7 +102,7 @@ namespace PDF2CADDYTIFF.Tests
         [Fact]
         public void StartAndStopAskFirstAndDriveTheInstalledService()
         {
-            TestFiles.Sc("create", "CMPDF2TIFF", "binPath=", TestFiles.RepoPath("002_CMPDF2CADDYTIFFSVC/src/bin/Debug/net48/CM_PDF2CADDYTIFFSVC.exe"));
+            TestFiles.Sc("create", "CMPDF2TIFF", "binPath=", TestFiles.RepoPath("CM_PDF2CADDYTIFFSVC/bin/Debug/net48/CM_PDF2CADDYTIFFSVC.exe"));
             app = new CM_PDF2CADDYTIFFApp(Path.Combine(CM_PDF2CADDYTIFFApp.GetConfigFolderPath(), CM_PDF2CADDYTIFFApp.GetAppName() + ".xml"));
             ShowMainForm();
             Ui.Run(() =>
