@@ -4,7 +4,7 @@ namespace Tiff2RalletecTiff
     /// Members continue from BYTE = 1 to 5, following the TIFF field type codes. Their order
     /// matters.
     /// </summary>
-    public enum TifffTagType : int
+    public enum TiffTagType : int
     {
         BYTE = 1,
         ASCII,
