@@ -8,7 +8,7 @@ namespace Tiff2RalletecTiff
         public UInt16 tag;
         public UInt16 type;
         public UInt32 count;
-        public MyObject valOffset = new MyObject(0);
+        public TagValue valOffset = new TagValue(0);
         public bool necAndExist;
         public UInt32 writeOffset;
         public byte[] multi_values;
@@ -330,7 +330,7 @@ namespace Tiff2RalletecTiff
         public UInt16 type;
         public UInt32 count;
         public string description = "";
-        public MyObject value;
+        public TagValue value;
         public bool existInPage;
     }
     public class NeededTags
@@ -348,14 +348,14 @@ namespace Tiff2RalletecTiff
             a_req.type = 4; // LONG
             a_req.count = 1;
             a_req.description = "NewSubfileType";
-            a_req.value = new MyObject((UInt16)0);
+            a_req.value = new TagValue((UInt16)0);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_IMAGEWIDTH;
             a_req.type = 4; // LONG
             a_req.count = 1;
             a_req.description = "ImageWidth";
-            a_req.value = new MyObject((short)-1);
+            a_req.value = new TagValue((short)-1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_IMAGELENGTH;
@@ -363,14 +363,14 @@ namespace Tiff2RalletecTiff
             a_req.type = 4; // LONG
             a_req.count = 1;
             a_req.description = "ImageLength";
-            a_req.value = new MyObject((short)-1);
+            a_req.value = new TagValue((short)-1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_BITSPERSAMPLE;
             a_req.type = TiffConstants.TIFF_SHORT;
             a_req.count = 1;
             a_req.description = "BitsPerSample";
-            a_req.value = new MyObject((UInt16)1);
+            a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_PHOTOMETRIC;
@@ -378,7 +378,7 @@ namespace Tiff2RalletecTiff
             a_req.type = TiffConstants.TIFF_SHORT;
             a_req.count = 1;
             a_req.description = "PhotometricInterpretation)";
-            a_req.value = new MyObject((short)1);
+            a_req.value = new TagValue((short)1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             
@@ -386,7 +386,7 @@ namespace Tiff2RalletecTiff
             a_req.type = 4; // LONG
             a_req.count = 0;
             a_req.description = "StripOffsets";
-            a_req.value = new MyObject(-1);
+            a_req.value = new TagValue(-1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_SAMPLESPERPIXEL;
@@ -394,7 +394,7 @@ namespace Tiff2RalletecTiff
             a_req.type = TiffConstants.TIFF_SHORT;
             a_req.count = 1;
             a_req.description = "SamplesPerPixel";
-            a_req.value = new MyObject((UInt16)1);
+            a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_ROWSPERSTRIP;
@@ -402,7 +402,7 @@ namespace Tiff2RalletecTiff
             a_req.type = 4; // LONG
             a_req.count = 1;
             a_req.description = "RowsPerStrip";
-            a_req.value = new MyObject((short)-1);
+            a_req.value = new TagValue((short)-1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_STRIPBYTECOUNTS;
@@ -410,7 +410,7 @@ namespace Tiff2RalletecTiff
             a_req.type = 4; // LONG
             a_req.count = 0;
             a_req.description = "StripByteCounts";
-            a_req.value = new MyObject((UInt16)1);
+            a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_XRESOLUTION;
@@ -418,35 +418,35 @@ namespace Tiff2RalletecTiff
             a_req.type = TiffConstants.TIFF_RATIONAL;
             a_req.count = 1;
             a_req.description = "Xresolution";
-            a_req.value = new MyObject(300);
+            a_req.value = new TagValue(300);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_YRESOLUTION;
             a_req.type = TiffConstants.TIFF_RATIONAL;
             a_req.count = 1;
             a_req.description = "Yresolution";
-            a_req.value = new MyObject(300);
+            a_req.value = new TagValue(300);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_RESOLUTIONUNIT;
             a_req.type = TiffConstants.TIFF_SHORT;
             a_req.count = 1;
             a_req.description = "ResolutionUnit";
-            a_req.value = new MyObject((short)2);
+            a_req.value = new TagValue((short)2);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_ORIENTATION;
             a_req.type = TiffConstants.TIFF_SHORT;
             a_req.count = ( UInt16 ) 1;
             a_req.description = "Orientation";
-            a_req.value = new MyObject((UInt16)1);
+            a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_FILLORDER;
             a_req.type = TiffConstants.TIFF_SHORT; 
             a_req.count = 1;
             a_req.description = "FillOrder";
-            a_req.value = new MyObject((UInt16)1);
+            a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
             // Orientation and FillOrder come last above, so the list is sorted into tag order.
             needed_tags.Sort((x, y) => x.tag.CompareTo(y.tag));
@@ -502,27 +502,27 @@ namespace Tiff2RalletecTiff
         }
     } // class NeededTags
 
-    public class MyObject
+    public class TagValue
     {
         public object val;
-        public MyObject(UInt16 pval)
+        public TagValue(UInt16 pval)
         {
 
             val = pval;
         }
-        public MyObject(UInt32 pval)
+        public TagValue(UInt32 pval)
         {
             val = pval;
         }
-        public MyObject(short pval)
+        public TagValue(short pval)
         {
             val = pval;
         }
-        public MyObject(Int32 pval)
+        public TagValue(Int32 pval)
         {
             val = pval;
         }
-        public MyObject(bool pval)
+        public TagValue(bool pval)
         {
             val = pval;
         }
@@ -739,9 +739,9 @@ namespace Tiff2RalletecTiff
         /// </summary>
         public static byte LoHiByte(object sin, byte range)
         {
-            if (sin.GetType().Name == "MyObject")
+            if (sin.GetType().Name == "TagValue")
             {
-                MyObject obj = (MyObject)sin;
+                TagValue obj = (TagValue)sin;
                 return LoHiByte(obj.val, range);
             }
             if (sin.GetType().Name == "byte")
