@@ -505,26 +505,26 @@ namespace Tiff2RalletecTiff
     public class TagValue
     {
         public object val;
-        public TagValue(UInt16 pval)
+        public TagValue(UInt16 value)
         {
 
-            val = pval;
+            val = value;
         }
-        public TagValue(UInt32 pval)
+        public TagValue(UInt32 value)
         {
-            val = pval;
+            val = value;
         }
-        public TagValue(short pval)
+        public TagValue(short value)
         {
-            val = pval;
+            val = value;
         }
-        public TagValue(Int32 pval)
+        public TagValue(Int32 value)
         {
-            val = pval;
+            val = value;
         }
-        public TagValue(bool pval)
+        public TagValue(bool value)
         {
-            val = pval;
+            val = value;
         }
         /// <summary>
         /// Widens the boxed value to UInt32; signed values wrap, so (short)-1 becomes 0xFFFFFFFF.
