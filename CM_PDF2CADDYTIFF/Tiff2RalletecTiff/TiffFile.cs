@@ -68,7 +68,7 @@ namespace Tiff2RalletecTiff
                         continue;
 
                     uint v = 0;
-                    entry.valOffset.ValUIn32(ref v);
+                    entry.valOffset.ValUInt32(ref v);
 
                     // A multi-strip page is rejected, because ToCaddy leaves its strip offsets and
                     // image data out of the written file.
@@ -82,7 +82,7 @@ namespace Tiff2RalletecTiff
                         // because IsA4Letter accepts both orientations.
                         TiffEntry entry_height = page.Entry(256);
                         uint v_height = 0;
-                        entry_height.valOffset.ValUIn32(ref v_height);
+                        entry_height.valOffset.ValUInt32(ref v_height);
 
                         if (!IsA4Letter(v, v_height))
                         {
@@ -106,7 +106,7 @@ namespace Tiff2RalletecTiff
 
                             uint option = 0;
                             if (ent != null)
-                                ent.valOffset.ValUIn32(ref option);
+                                ent.valOffset.ValUInt32(ref option);
                             // For Group 3, values 0 and 1 are accepted. Any higher value means a
                             // bit other than bit 0 is set, and the page is rejected.
                             if (option > 1)
@@ -173,7 +173,7 @@ namespace Tiff2RalletecTiff
 		        foreach (TiffEntry entry in page.entries)
 		        {
                     uint v = 0;
-			        entry.valOffset.ValUIn32( ref v );
+			        entry.valOffset.ValUInt32( ref v );
 
                     if ( entry.tag == 277)
                     {
@@ -387,7 +387,7 @@ namespace Tiff2RalletecTiff
                             continue;
                         
                         uint v = 0;
-                        entry.valOffset.ValUIn32(ref v);
+                        entry.valOffset.ValUInt32(ref v);
                         // From here on, entries are forced to profile values in place before
                         // serialisation: count 1, and a SHORT or LONG value of the expected
                         // number. This changes the loaded page, so IsCaddy run later on the same
@@ -486,7 +486,7 @@ namespace Tiff2RalletecTiff
                                     }
 
                                     uint xvr = 0;
-                                    toeditEntry.valOffset.ValUIn32(ref xvr);
+                                    toeditEntry.valOffset.ValUInt32(ref xvr);
                                     if (xvr != 0)
                                     {
                                         toeditEntry.type = 4;
@@ -503,7 +503,7 @@ namespace Tiff2RalletecTiff
                                 }
                                 uint xvr = 0;
 
-                                toeditEntry.valOffset.ValUIn32(ref xvr);
+                                toeditEntry.valOffset.ValUInt32(ref xvr);
 
                                 if (xvr != 1)
                                 {
@@ -520,7 +520,7 @@ namespace Tiff2RalletecTiff
                                 }
                                 uint xvr = 0;
 
-                                toeditEntry.valOffset.ValUIn32(ref xvr);
+                                toeditEntry.valOffset.ValUInt32(ref xvr);
 
                                 if (xvr != 0)
                                 {
@@ -690,7 +690,7 @@ namespace Tiff2RalletecTiff
                     }
 
                     uint v = 0;
-                    entry.valOffset.ValUIn32(ref v);
+                    entry.valOffset.ValUInt32(ref v);
                     if (entry.tag == 277) // SamplesPerPixel
                     {
                         if (entry.count > 1)
@@ -810,7 +810,7 @@ namespace Tiff2RalletecTiff
                         // above 1 on either one is reported against tag 257.
                         TiffEntry height_entry = page.Entry(256);
                         uint height = 0;
-                        height_entry.valOffset.ValUIn32(ref height);
+                        height_entry.valOffset.ValUInt32(ref height);
 
                         if (entry.count > 1 || height_entry.count > 1)
                         {
@@ -912,7 +912,7 @@ namespace Tiff2RalletecTiff
                                         caddyErrors.Add(error);
                                     }
                                     uint v_v = 0;
-                                    entry_planar.valOffset.ValUIn32(ref v_v);
+                                    entry_planar.valOffset.ValUInt32(ref v_v);
                                     if (v_v == 0)
                                         break;
 
@@ -945,7 +945,7 @@ namespace Tiff2RalletecTiff
                                         caddyErrors.Add(error);
                                     }
                                     uint v_v = 0;
-                                    entry_planar.valOffset.ValUIn32(ref v_v);
+                                    entry_planar.valOffset.ValUInt32(ref v_v);
                                     if (v_v == 1)
                                         break;
 
@@ -978,7 +978,7 @@ namespace Tiff2RalletecTiff
                                         caddyErrors.Add(error);
                                     }
                                     uint v_v = 0;
-                                    entry_planar.valOffset.ValUIn32(ref v_v);
+                                    entry_planar.valOffset.ValUInt32(ref v_v);
                                     if (v_v == 0)
                                         break;
 
@@ -1131,7 +1131,7 @@ namespace Tiff2RalletecTiff
                             if (TiffObject((int)pos + 8, ifd.count, ifd.type, ref ifd.valOffset.val, ref isOffset))
                             {
                                 uint offset = 0;
-                                ifd.valOffset.ValUIn32(ref offset);
+                                ifd.valOffset.ValUInt32(ref offset);
                                 if (!isOffset || TiffBytes((int)offset, ref ifd.multi_values, ifd.count, ifd.type))
                                 {
                                     page.neededTags.SetTag(ifd.tag);
@@ -1246,10 +1246,10 @@ namespace Tiff2RalletecTiff
             else
             {
                 uint ofs = 0;
-                e.valOffset.ValUIn32(ref ofs);
+                e.valOffset.ValUInt32(ref ofs);
 
                 uint count = 0;
-                ec.valOffset.ValUIn32(ref count);
+                ec.valOffset.ValUInt32(ref count);
 
                 byte[] bytes = null;
                 bool readed = TiffBytes((int)ofs, ref bytes, count, (ushort)TIFF_Type.TIFF_BYTE);

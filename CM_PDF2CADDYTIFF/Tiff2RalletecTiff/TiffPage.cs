@@ -31,7 +31,7 @@ namespace Tiff2RalletecTiff
 					if(a_entry.tag == TiffConstants.TIFFTAG_COMPRESSION)
 					{
 						uint comp = 0;
-						a_entry.valOffset.ValUIn32(ref comp);
+						a_entry.valOffset.ValUInt32(ref comp);
 						return comp;
 					}
 				}

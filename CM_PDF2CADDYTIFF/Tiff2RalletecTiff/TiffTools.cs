@@ -530,7 +530,7 @@ namespace Tiff2RalletecTiff
         /// Widens the boxed value to UInt32; signed values wrap, so (short)-1 becomes 0xFFFFFFFF.
         /// Returns false for unhandled types such as floats or strings, leaving ui32Val unchanged.
         /// </summary>
-        public bool ValUIn32(ref UInt32 ui32Val)
+        public bool ValUInt32(ref UInt32 ui32Val)
         {
             TypeCode code = Type.GetTypeCode(val.GetType());
             if (code == TypeCode.Boolean)
