@@ -36,13 +36,13 @@ namespace Tiff2RalletecTiff
                 // With a byte-order flag that is neither value, the slot is filled with 0.
                 if (flags[0] == TiffConstants.TIFF_INTEL)
                 {
-                    res = (ushort)multi_values[ind + 1];
-                    res = (ushort)((res << 8) + (ushort)multi_values[ind]);
+                    res = multi_values[ind + 1];
+                    res = (ushort)((res << 8) + multi_values[ind]);
                 }
                 else if (flags[0] == TiffConstants.TIFF_MOTOROLA)
                 {
-                    res = (ushort)multi_values[ind];
-                    res = (ushort)((res << 8) + (ushort)multi_values[ind + 1]);
+                    res = multi_values[ind];
+                    res = (ushort)((res << 8) + multi_values[ind + 1]);
                 }
                 values[cres] = res;
                 ind += 2;
@@ -72,17 +72,17 @@ namespace Tiff2RalletecTiff
                 uint res = 0;
                 if (flags[0] == TiffConstants.TIFF_INTEL)
                 {
-                    res = (uint)multi_values[ind + 3];
-                    res = (uint)((res << 8) + (uint)multi_values[ind + 2]);
-                    res = (uint)((res << 8) + (uint)multi_values[ind + 1]);
-                    res = (uint)((res << 8) + (uint)multi_values[ind]);
+                    res = multi_values[ind + 3];
+                    res = (res << 8) + multi_values[ind + 2];
+                    res = (res << 8) + multi_values[ind + 1];
+                    res = (res << 8) + multi_values[ind];
                 }
                 else if (flags[0] == TiffConstants.TIFF_MOTOROLA)
                 {
-                    res = (uint)multi_values[ind];
-                    res = (uint)((res << 8) + (uint)multi_values[ind + 1]);
-                    res = (uint)((res << 8) + (uint)multi_values[ind + 2]);
-                    res = (uint)((res << 8) + (uint)multi_values[ind + 3]);
+                    res = multi_values[ind];
+                    res = (res << 8) + multi_values[ind + 1];
+                    res = (res << 8) + multi_values[ind + 2];
+                    res = (res << 8) + multi_values[ind + 3];
                 }
                 values[cres] = res;
                 ind += 4;
@@ -293,7 +293,7 @@ namespace Tiff2RalletecTiff
         public void SetDimError(int pg, uint l, uint w)
         {
             page = pg;
-            tag = (UInt16)(TiffConstants.TIFFTAG_IMAGEWIDTH);
+            tag = TiffConstants.TIFFTAG_IMAGEWIDTH;
             err = "Invalid dimensions for page: " + l.ToString() + "x" + w.ToString()+ "  (Only A4 and letter are allowed)";
         }
         public void SetTagError(int pg, UInt16 tag_)
@@ -437,7 +437,7 @@ namespace Tiff2RalletecTiff
             a_req = new caddyRequirement();
             a_req.tag = TiffConstants.TIFFTAG_ORIENTATION;
             a_req.type = TiffConstants.TIFF_SHORT;
-            a_req.count = ( UInt16 ) 1;
+            a_req.count = 1;
             a_req.description = "Orientation";
             a_req.value = new TagValue((UInt16)1);
             needed_tags.Add(a_req);
