@@ -111,14 +111,13 @@ namespace Tiff2RalletecTiff
             int num = multi_values.Length / 4;
             if (num != 2)
                 return false;
-            int val = newVal;
             int znam =1;
-            // Each shift chain isolates one byte of val: b0 is the lowest byte, b3 the highest,
+            // Each shift chain isolates one byte of newVal: b0 is the lowest byte, b3 the highest,
             // e.g. 300 gives b0=0x2C, b1=0x01.
-            byte b0 = (byte) (((val << 8 << 8 << 8 ) >> 8) >> 8 >> 8);
-            byte b1 = (byte) (((val << 8 << 8 ) >> 8) >> 8 >> 8);
-            byte b2 = (byte) (((val  << 8 ) >> 8) >> 8 >> 8);
-            byte b3 = (byte) ((val >> 8) >> 8 >> 8);            
+            byte b0 = (byte) (((newVal << 8 << 8 << 8 ) >> 8) >> 8 >> 8);
+            byte b1 = (byte) (((newVal << 8 << 8 ) >> 8) >> 8 >> 8);
+            byte b2 = (byte) (((newVal  << 8 ) >> 8) >> 8 >> 8);
+            byte b3 = (byte) ((newVal >> 8) >> 8 >> 8);            
             
             byte b4 = (byte)(((znam << 8 << 8 << 8) >> 8) >> 8 >> 8);
             byte b5 = (byte)(((znam << 8 << 8) >> 8) >> 8 >> 8);
@@ -675,29 +674,19 @@ namespace Tiff2RalletecTiff
         }
         public static byte LoByte(UInt16 sin)
         {
-            byte sout;
-            sout = (byte)(sin & 0xFF);
-            return sout;
+            return (byte)(sin & 0xFF);
         }
         public static byte HiByte(UInt16 sin)
         {
-            byte sout;
-
-            sout = (byte)(sin >> 8);
-            return sout;
+            return (byte)(sin >> 8);
         }
         public static byte LoByte(Int16 sin)
         {
-            byte sout;
-            sout = (byte)(sin & 0xFF);
-            return sout;
+            return (byte)(sin & 0xFF);
         }
         public static byte HiByte(Int16 sin)
         {
-            byte sout;
-
-            sout = (byte)(sin >> 8);
-            return sout;
+            return (byte)(sin >> 8);
         }
         /// <summary>
         /// Returns byte range (0 lowest to 3 highest) of the value; the 0xFFFF mask still yields
