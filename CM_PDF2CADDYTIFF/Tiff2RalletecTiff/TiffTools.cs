@@ -483,12 +483,11 @@ namespace Tiff2RalletecTiff
             return;
         }
         /// <summary>
-        /// The post-increment on return has no effect; the count of required tags not yet seen is
-        /// returned.
+        /// Returns the count of required tags not yet seen.
         /// </summary>
         public UInt16 GetNumMissing()
         {
-            UInt16 ret = 0; ;
+            UInt16 ret = 0;
 
             foreach (caddyRequirement req1 in needed_tags)
             {
@@ -497,7 +496,7 @@ namespace Tiff2RalletecTiff
                     ret++;
                 }
             }
-            return ret++;
+            return ret;
         }
     } // class NeededTags
 
