@@ -35,17 +35,17 @@ namespace Tiff2RalletecTiff
             return false;
 	    }
 
-        private bool ProccessMultiStrip(TiffPage page)
+        private bool ProcessMultiStrip(TiffPage page)
         {
             if (page.Compression == (uint)CompressionType.Group4_FAX)
             {
-                ProccessMultiStripG4(page);
+                ProcessMultiStripG4(page);
             }
 
             return true;
         }
 
-        private bool ProccessMultiStripG4(TiffPage page)
+        private bool ProcessMultiStripG4(TiffPage page)
         {
             if (page.Compression != (uint)CompressionType.Group4_FAX)
                 return false;

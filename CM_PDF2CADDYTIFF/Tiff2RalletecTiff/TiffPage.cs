@@ -136,16 +136,16 @@ namespace Tiff2RalletecTiff
 			return r_entry;
 		}
 
-		public bool ProccessMultiStrip()
+		public bool ProcessMultiStrip()
 		{
 
 		if(Compression == TiffConstants.COMPRESSION_CCITTFAX4)
 			{
-				ProccessMultiStripG4();
+				ProcessMultiStripG4();
 			}
 			return true;
 		}
-		private bool ProccessMultiStripG4()
+		private bool ProcessMultiStripG4()
 		{		
 			if(Compression != TiffConstants.COMPRESSION_CCITTFAX4)
 				return false;
