@@ -59,7 +59,7 @@ namespace Tiff2RalletecTiff
 		int ret = 0;
 		int i= 0;
 		List<TiffEntry> new_el = new List<TiffEntry>();
-		List<int> intNew = new List<int>();
+		List<int> newPositions = new List<int>();
 		foreach(TiffEntry a_entry in entries)
 		{
 			caddyRequirement a_req;
@@ -81,7 +81,7 @@ namespace Tiff2RalletecTiff
 							addEntry.count = a_req.count;
 						a_req.existInPage = true;
 						new_el.Add(addEntry);
-						intNew.Add(a_req.tag < a_entry.tag ? i : i + 1);
+						newPositions.Add(a_req.tag < a_entry.tag ? i : i + 1);
 						continue;
 					}
 					else
@@ -91,11 +91,11 @@ namespace Tiff2RalletecTiff
 			}while(true);
 			i++;
 		}
-		// intNew holds positions in the original list, so each earlier insertion shifts later
+		// newPositions holds positions in the original list, so each earlier insertion shifts later
 		// targets by one; adding i keeps them right, e.g. inserts at 0 and 3 land at 0 and 4.
 		for(i=0;i< new_el.Count;i++)
 		{		
-			entries.Insert(intNew[i] + i,new_el[i]);
+			entries.Insert(newPositions[i] + i,new_el[i]);
 		}
 		return ret;
 	}
