@@ -80,11 +80,11 @@ namespace Tiff2RalletecTiff
                     {
                         // The value of tag 257 is paired with tag 256. The order does not matter
                         // because IsA4Letter accepts both orientations.
-                        TiffEntry entry_height = page.Entry(256);
-                        uint v_height = 0;
-                        entry_height.valOffset.ValUInt32(ref v_height);
+                        TiffEntry entry_width = page.Entry(256);
+                        uint v_width = 0;
+                        entry_width.valOffset.ValUInt32(ref v_width);
 
-                        if (!IsA4Letter(v, v_height))
+                        if (!IsA4Letter(v, v_width))
                         {
                             return false;
                         }
@@ -808,11 +808,11 @@ namespace Tiff2RalletecTiff
                     {
                         // Width and length are checked as a pair through IsA4Letter, and a count
                         // above 1 on either one is reported against tag 257.
-                        TiffEntry height_entry = page.Entry(256);
-                        uint height = 0;
-                        height_entry.valOffset.ValUInt32(ref height);
+                        TiffEntry width_entry = page.Entry(256);
+                        uint width = 0;
+                        width_entry.valOffset.ValUInt32(ref width);
 
-                        if (entry.count > 1 || height_entry.count > 1)
+                        if (entry.count > 1 || width_entry.count > 1)
                         {
                             if (caddyErrors == null)
                                 return false;
@@ -821,13 +821,13 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
 
-                        bool isA4 = IsA4Letter(v, height);
+                        bool isA4 = IsA4Letter(v, width);
                         if (!isA4)
                         {
                             if (caddyErrors == null)
                                 return false;
                             CaddyError error = new CaddyError();
-                            error.SetDimError(num_page, v, height);
+                            error.SetDimError(num_page, v, width);
                             caddyErrors.Add(error);
                         }
                     }
