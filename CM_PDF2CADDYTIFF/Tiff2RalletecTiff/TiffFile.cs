@@ -900,34 +900,34 @@ namespace Tiff2RalletecTiff
                                 break;
                             case 4:
                                 {
-                                    TiffEntry entry_planar = page.Entry(293);
-                                    if (entry_planar == null)
+                                    TiffEntry entry_options = page.Entry(293);
+                                    if (entry_options == null)
                                         break;
-                                    if (entry_planar.count > 1)
+                                    if (entry_options.count > 1)
                                     {
                                         if (caddyErrors == null)
                                             return false;
                                         CaddyError error = new CaddyError();
-                                        error.SetCountError(num_page, entry_planar.tag, (int)entry_planar.count, 1);
+                                        error.SetCountError(num_page, entry_options.tag, (int)entry_options.count, 1);
                                         caddyErrors.Add(error);
                                     }
-                                    uint v_v = 0;
-                                    entry_planar.valOffset.ValUInt32(ref v_v);
-                                    if (v_v == 0)
+                                    uint v_options = 0;
+                                    entry_options.valOffset.ValUInt32(ref v_options);
+                                    if (v_options == 0)
                                         break;
 
                                     if (caddyErrors == null)
                                         return false;
                                     CaddyError error2 = new CaddyError();
-                                    error2.SetValueError(num_page, entry_planar.tag, (double)v_v, (double)0);
+                                    error2.SetValueError(num_page, entry_options.tag, (double)v_options, (double)0);
                                     caddyErrors.Add(error2);
 
                                     break;
                                 }
                             case 3:
                                 {
-                                    TiffEntry entry_planar = page.Entry(292);
-                                    if (entry_planar == null)
+                                    TiffEntry entry_options = page.Entry(292);
+                                    if (entry_options == null)
                                     {
                                         if (caddyErrors == null)
                                             return false;
@@ -936,31 +936,31 @@ namespace Tiff2RalletecTiff
                                         caddyErrors.Add(error);
                                         break;
                                     }
-                                    if (entry_planar.count > 1)
+                                    if (entry_options.count > 1)
                                     {
                                         if (caddyErrors == null)
                                             return false;
                                         CaddyError error = new CaddyError();
-                                        error.SetCountError(num_page, entry_planar.tag, (int)entry_planar.count, 1);
+                                        error.SetCountError(num_page, entry_options.tag, (int)entry_options.count, 1);
                                         caddyErrors.Add(error);
                                     }
-                                    uint v_v = 0;
-                                    entry_planar.valOffset.ValUInt32(ref v_v);
-                                    if (v_v == 1)
+                                    uint v_options = 0;
+                                    entry_options.valOffset.ValUInt32(ref v_options);
+                                    if (v_options == 1)
                                         break;
 
                                     if (caddyErrors == null)
                                         return false;
                                     CaddyError error2 = new CaddyError();
-                                    error2.SetValueError(num_page, entry_planar.tag, (double)v_v, (double)1);
+                                    error2.SetValueError(num_page, entry_options.tag, (double)v_options, (double)1);
                                     caddyErrors.Add(error2);
 
                                     break;
                                 }
                             case 2:
                                 {
-                                    TiffEntry entry_planar = page.Entry(292);
-                                    if (entry_planar == null)
+                                    TiffEntry entry_options = page.Entry(292);
+                                    if (entry_options == null)
                                     {
                                         if (caddyErrors == null)
                                             return false;
@@ -969,23 +969,23 @@ namespace Tiff2RalletecTiff
                                         caddyErrors.Add(error);
                                         break;
                                     }
-                                    if (entry_planar.count > 1)
+                                    if (entry_options.count > 1)
                                     {
                                         if (caddyErrors == null)
                                             return false;
                                         CaddyError error = new CaddyError();
-                                        error.SetCountError(num_page, entry_planar.tag, (int)entry_planar.count, 1);
+                                        error.SetCountError(num_page, entry_options.tag, (int)entry_options.count, 1);
                                         caddyErrors.Add(error);
                                     }
-                                    uint v_v = 0;
-                                    entry_planar.valOffset.ValUInt32(ref v_v);
-                                    if (v_v == 0)
+                                    uint v_options = 0;
+                                    entry_options.valOffset.ValUInt32(ref v_options);
+                                    if (v_options == 0)
                                         break;
 
                                     if (caddyErrors == null)
                                         return false;
                                     CaddyError error2 = new CaddyError();
-                                    error2.SetValueError(num_page, entry_planar.tag, (double)v_v, (double)0);
+                                    error2.SetValueError(num_page, entry_options.tag, (double)v_options, (double)0);
                                     caddyErrors.Add(error2);
 
                                     break;
