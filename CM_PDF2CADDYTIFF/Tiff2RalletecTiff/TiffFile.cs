@@ -246,8 +246,8 @@ namespace Tiff2RalletecTiff
 				        // for Group 3, and T4Options 0 for CCITT RLE.
 				        if ( v == 4 )
 				        {
-                            TiffEntry numEntry6 = page.Entry(293);
-					        if ( numEntry6 == null)
+                            TiffEntry t6OptionsEntry = page.Entry(293);
+					        if ( t6OptionsEntry == null)
 					        {
                                 TiffEntry newEntry = new TiffEntry();
                                 newEntry.tag = 293;
@@ -259,8 +259,8 @@ namespace Tiff2RalletecTiff
 				        }
                         else if ( v == 3 )
                         {
-                            TiffEntry numEntry = page.Entry(292);
-                            if ( numEntry == null)
+                            TiffEntry t4OptionsEntry = page.Entry(292);
+                            if ( t4OptionsEntry == null)
                             {
                                 TiffEntry newEntry = new TiffEntry();
                                 newEntry.tag = 292;
@@ -272,8 +272,8 @@ namespace Tiff2RalletecTiff
                         }
                         else if ( v == 2 )
                         {
-                            TiffEntry numEntry = page.Entry(292);
-                            if ( numEntry == null)
+                            TiffEntry t4OptionsEntry = page.Entry(292);
+                            if ( t4OptionsEntry == null)
                             {
                                 TiffEntry newEntry = new TiffEntry();
                                 newEntry.tag = 292;
@@ -485,9 +485,9 @@ namespace Tiff2RalletecTiff
                                         toeditEntry.count = 1;
                                     }
 
-                                    uint xvr = 0;
-                                    toeditEntry.valOffset.ValUInt32(ref xvr);
-                                    if (xvr != 0)
+                                    uint option = 0;
+                                    toeditEntry.valOffset.ValUInt32(ref option);
+                                    if (option != 0)
                                     {
                                         toeditEntry.type = 4;
                                         toeditEntry.valOffset.val = 0u;
@@ -501,11 +501,11 @@ namespace Tiff2RalletecTiff
                                 {
                                     toeditEntry.count = 1;
                                 }
-                                uint xvr = 0;
+                                uint option = 0;
 
-                                toeditEntry.valOffset.ValUInt32(ref xvr);
+                                toeditEntry.valOffset.ValUInt32(ref option);
 
-                                if (xvr != 1)
+                                if (option != 1)
                                 {
                                     toeditEntry.type = 4;
                                     toeditEntry.valOffset.val = 1u;
@@ -518,11 +518,11 @@ namespace Tiff2RalletecTiff
                                 {
                                     toeditEntry.count = 1;
                                 }
-                                uint xvr = 0;
+                                uint option = 0;
 
-                                toeditEntry.valOffset.ValUInt32(ref xvr);
+                                toeditEntry.valOffset.ValUInt32(ref option);
 
-                                if (xvr != 0)
+                                if (option != 0)
                                 {
                                     toeditEntry.type = 4;
                                     toeditEntry.valOffset.val = 0u;
