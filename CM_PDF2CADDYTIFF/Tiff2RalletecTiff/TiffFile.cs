@@ -731,7 +731,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    string expeted = "0 or 1";
+                    string expected = "0 or 1";
                     if (entry.tag == 262) // PhotometricInterpretation
                     {
                         if (entry.count > 1)
@@ -750,7 +750,7 @@ namespace Tiff2RalletecTiff
                             if (caddyErrors == null)
                                 return false;
                             CaddyError error = new CaddyError();
-                            error.SetValueError(num_page, entry.tag, v, expeted);
+                            error.SetValueError(num_page, entry.tag, v, expected);
                             caddyErrors.Add(error);
                         }
                     }
@@ -890,7 +890,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
 
-                        expeted = "1 or 2 or 3 or 4";
+                        expected = "1 or 2 or 3 or 4";
                         // Compression 1 needs no option tag. For Group 4, T6Options is optional
                         // but must be 0 when present. For Group 3, T4Options must be 1. For CCITT
                         // RLE, T4Options must be 0.
@@ -995,7 +995,7 @@ namespace Tiff2RalletecTiff
                                     if (caddyErrors == null)
                                         return false;
                                     CaddyError error = new CaddyError();
-                                    error.SetValueError(num_page, entry.tag, v, expeted);
+                                    error.SetValueError(num_page, entry.tag, v, expected);
                                     caddyErrors.Add(error);
                                     break;
                                 }
