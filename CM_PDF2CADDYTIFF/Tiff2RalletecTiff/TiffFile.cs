@@ -1332,19 +1332,19 @@ namespace Tiff2RalletecTiff
         /// </summary>
         bool TiffBytes(int pos, ref byte[] bytes, UInt32 count, UInt16 type)
         {
-            ulong l_case_ASCII = 0;
+            ulong byteLength = 0;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_BYTE || (TIFF_Type)type == TIFF_Type.TIFF_SBYTE || (TIFF_Type)type == TIFF_Type.TIFF_UNDEFINED || (TIFF_Type)type == TIFF_Type.TIFF_ASCII)
-                l_case_ASCII = (ulong)count;
+                byteLength = (ulong)count;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_SHORT || (TIFF_Type)type == TIFF_Type.TIFF_SSHORT)
-                l_case_ASCII = 2UL * count;
+                byteLength = 2UL * count;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_LONG || (TIFF_Type)type == TIFF_Type.TIFF_SLONG || (TIFF_Type)type == TIFF_Type.TIFF_FLOAT)
-                l_case_ASCII = 4UL * count;
+                byteLength = 4UL * count;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_RATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_SRATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_DOUBLE)
-                l_case_ASCII = 8UL * count;
+                byteLength = 8UL * count;
 
             bool canRead = tiffFile.CanRead;
             if (!canRead)
@@ -1352,11 +1352,11 @@ namespace Tiff2RalletecTiff
 
             // Rejects negative positions and ranges that run past the end of the data before any
             // seek.
-            if (pos < 0 || (ulong)pos + l_case_ASCII > (ulong)tiffFile.Length)
+            if (pos < 0 || (ulong)pos + byteLength > (ulong)tiffFile.Length)
                 return false;
 
             if (bytes == null)
-                bytes = new byte[l_case_ASCII];
+                bytes = new byte[byteLength];
 
             if (tiffFile.Position != pos)
             {
@@ -1366,7 +1366,7 @@ namespace Tiff2RalletecTiff
                 tiffFile.Seek(pos, SeekOrigin.Begin);
             }
 
-            if (tiffFile.Read(bytes, 0, (int)l_case_ASCII) < (long)l_case_ASCII)
+            if (tiffFile.Read(bytes, 0, (int)byteLength) < (long)byteLength)
                 return false;
             
             return true;
