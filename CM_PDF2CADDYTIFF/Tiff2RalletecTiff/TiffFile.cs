@@ -127,8 +127,7 @@ namespace Tiff2RalletecTiff
         /// </summary>
         public bool ToCaddy(string savePath)
         {
-            bool isCaddy =  CanObtainCaddy();
-	        if ( ! isCaddy )
+	        if ( ! CanObtainCaddy() )
 	        {
 		        return false;
 	        }
@@ -1236,8 +1235,7 @@ namespace Tiff2RalletecTiff
                     uint pos = u32pos[x];
                     uint count = u32poscount[x];
                     byte[] data = null;
-                    bool readed = TiffBytes((int)pos, ref data, count, (ushort)TIFF_Type.TIFF_BYTE);
-                    if (readed)
+                    if (TiffBytes((int)pos, ref data, count, (ushort)TIFF_Type.TIFF_BYTE))
                     {
                         page.strips.Add(data);
                     }
@@ -1252,15 +1250,13 @@ namespace Tiff2RalletecTiff
                 ec.valOffset.ValUInt32(ref count);
 
                 byte[] bytes = null;
-                bool readed = TiffBytes((int)ofs, ref bytes, count, (ushort)TIFF_Type.TIFF_BYTE);
-                if (readed)
+                if (TiffBytes((int)ofs, ref bytes, count, (ushort)TIFF_Type.TIFF_BYTE))
                 {
                     page.strips.Add(bytes);
                 }
             }
 
-            int st = page.strips.Count;
-            if (st <= 0)
+            if (page.strips.Count <= 0)
                 return false;
 
             return true;
@@ -1346,8 +1342,7 @@ namespace Tiff2RalletecTiff
             if ((TIFF_Type)type == TIFF_Type.TIFF_RATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_SRATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_DOUBLE)
                 byteLength = 8UL * count;
 
-            bool canRead = tiffFile.CanRead;
-            if (!canRead)
+            if (!tiffFile.CanRead)
                 return false;
 
             // Rejects negative positions and ranges that run past the end of the data before any
@@ -1382,9 +1377,7 @@ namespace Tiff2RalletecTiff
             uint value = 0;
             byte[] bytes = new byte[4];
 
-            bool canRead = tiffFile.CanRead;
-
-            if (!canRead)
+            if (!tiffFile.CanRead)
                 return false;
 
             if (tiffFile.Position != pos)
@@ -1547,8 +1540,7 @@ namespace Tiff2RalletecTiff
         {
             byte[] bytes = new byte[4];
 
-            bool canRead = tiffFile.CanRead;
-            if (!canRead)
+            if (!tiffFile.CanRead)
                 return false;
 
             if (tiffFile.Position != pos)
@@ -1583,8 +1575,7 @@ namespace Tiff2RalletecTiff
         {
             byte[] bytes = new byte[2];
 
-            bool canRead = tiffFile.CanRead;
-            if (!canRead)
+            if (!tiffFile.CanRead)
                 return false;
 
             if (tiffFile.Position != pos)
@@ -1617,8 +1608,7 @@ namespace Tiff2RalletecTiff
         {
             byte[] bytes = new byte[2];
 
-            bool canRead = tiffFile.CanRead;
-            if (!canRead)
+            if (!tiffFile.CanRead)
                 return false;
 
             if (tiffFile.Position != pos)
