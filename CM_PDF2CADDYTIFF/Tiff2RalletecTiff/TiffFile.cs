@@ -585,7 +585,7 @@ namespace Tiff2RalletecTiff
                             }
                             else
                             {
-                                if (entry.WriteEntry(flags, ((uint)0), ref value))
+                                if (entry.WriteEntry(flags, 0, ref value))
                                 {
                                     writer.Write(value, 0, 12);
                                 }
@@ -1331,7 +1331,7 @@ namespace Tiff2RalletecTiff
             ulong byteLength = 0;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_BYTE || (TIFF_Type)type == TIFF_Type.TIFF_SBYTE || (TIFF_Type)type == TIFF_Type.TIFF_UNDEFINED || (TIFF_Type)type == TIFF_Type.TIFF_ASCII)
-                byteLength = (ulong)count;
+                byteLength = count;
 
             if ((TIFF_Type)type == TIFF_Type.TIFF_SHORT || (TIFF_Type)type == TIFF_Type.TIFF_SSHORT)
                 byteLength = 2UL * count;
@@ -1395,14 +1395,14 @@ namespace Tiff2RalletecTiff
             // 300 with 'I'.
             if (flags[0] == 'I')
             {
-                value = (UInt32)bytes[3];
+                value = bytes[3];
                 value = (value << 8) + bytes[2];
                 value = (value << 8) + bytes[1];
                 value = (value << 8) + bytes[0];
             }
             else if (flags[0] == 'M')
             {
-                value = (UInt32)bytes[0];
+                value = bytes[0];
                 value = (value << 8) + bytes[1];
                 value = (value << 8) + bytes[2];
                 value = (value << 8) + bytes[3];
@@ -1419,14 +1419,14 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)value;
+                    val = value;
                     isOffset = true;
                 }
             }
 
             else if ((TIFF_Type)type == TIFF_Type.TIFF_ASCII || (TIFF_Type)type == TIFF_Type.TIFF_RATIONAL || (TIFF_Type)type == TIFF_Type.TIFF_SRATIONAL)
             {
-                val = (UInt32)value;
+                val = value;
                 isOffset = true;
             }
             else if ((TIFF_Type)type == TIFF_Type.TIFF_SHORT)
@@ -1440,7 +1440,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)value;
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1449,12 +1449,12 @@ namespace Tiff2RalletecTiff
                 if (count == 1)
                 {
 
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = false;
                 }
                 else
                 {
-                    val = (UInt32)value;
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1468,7 +1468,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1482,7 +1482,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1496,7 +1496,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1510,7 +1510,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1524,7 +1524,7 @@ namespace Tiff2RalletecTiff
                 }
                 else
                 {
-                    val = (UInt32)(value);
+                    val = value;
                     isOffset = true;
                 }
             }
@@ -1556,14 +1556,14 @@ namespace Tiff2RalletecTiff
 
             if (flags[0] == 'I')
             {
-                val = (UInt32)bytes[3];
+                val = bytes[3];
                 val = (val << 8) + bytes[2];
                 val = (val << 8) + bytes[1];
                 val = (val << 8) + bytes[0];
             }
             else if (flags[0] == 'M')
             {
-                val = (UInt32)bytes[0];
+                val = bytes[0];
                 val = (val << 8) + bytes[1];
                 val = (val << 8) + bytes[2];
                 val = (val << 8) + bytes[3];
