@@ -72,15 +72,15 @@ namespace Tiff2RalletecTiff
 
                     // A multi-strip page is rejected, because ToCaddy leaves its strip offsets and
                     // image data out of the written file.
-                    if (entry.tag == 273 && entry.count > 1)
+                    if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS && entry.count > 1)
                     {
                         return false;
                     }
-                    if (entry.tag == 257)
+                    if (entry.tag == TiffConstants.TIFFTAG_IMAGELENGTH)
                     {
                         // The value of tag 257 is paired with tag 256. The order does not matter
                         // because IsA4Letter accepts both orientations.
-                        TiffEntry entry_width = page.Entry(256);
+                        TiffEntry entry_width = page.Entry(TiffConstants.TIFFTAG_IMAGEWIDTH);
                         uint v_width = 0;
                         entry_width.valOffset.ValUInt32(ref v_width);
 
@@ -90,7 +90,7 @@ namespace Tiff2RalletecTiff
                         }
                     }
 
-                    if (entry.tag == 259)
+                    if (entry.tag == TiffConstants.TIFFTAG_COMPRESSION)
                     {
                         // Compression values above 4 are outside the set this profile accepts:
                         // none, CCITT RLE, Group 3 and Group 4.
@@ -148,23 +148,23 @@ namespace Tiff2RalletecTiff
                 // Required tags not yet seen on this page. Each tag the page already carries is
                 // removed, and any left over is added from the page's needed-tag defaults.
                 List<ushort> notExistingTags = new List<ushort>();
-                notExistingTags.Add(277); // SamplesPerPixel
-		        notExistingTags.Add(258); // BitsPerSample
-		        notExistingTags.Add(262); // PhotometricInterpretation
-                notExistingTags.Add(279); // StripByteCounts
-                notExistingTags.Add(273); // StripOffsets
-		        notExistingTags.Add(278); // RowsPerStrip
+                notExistingTags.Add(TiffConstants.TIFFTAG_SAMPLESPERPIXEL); // SamplesPerPixel
+		        notExistingTags.Add(TiffConstants.TIFFTAG_BITSPERSAMPLE); // BitsPerSample
+		        notExistingTags.Add(TiffConstants.TIFFTAG_PHOTOMETRIC); // PhotometricInterpretation
+                notExistingTags.Add(TiffConstants.TIFFTAG_STRIPBYTECOUNTS); // StripByteCounts
+                notExistingTags.Add(TiffConstants.TIFFTAG_STRIPOFFSETS); // StripOffsets
+		        notExistingTags.Add(TiffConstants.TIFFTAG_ROWSPERSTRIP); // RowsPerStrip
 		        notExistingTags.Add(254); // NewSubfileType
-		        notExistingTags.Add(259); // Compression
+		        notExistingTags.Add(TiffConstants.TIFFTAG_COMPRESSION); // Compression
                 notExistingTags.Add(292); // T4Options
 		        notExistingTags.Add(293); // T6Options
-		        notExistingTags.Add(296); // ResolutionUnit
-		        notExistingTags.Add(282); // XResolution
-                notExistingTags.Add(283); // YResolution
-		        notExistingTags.Add(257); // ImageLength
-		        notExistingTags.Add(256); // ImageWidth
-                notExistingTags.Add(274); // Orientation
-		        notExistingTags.Add(266); // FillOrder
+		        notExistingTags.Add(TiffConstants.TIFFTAG_RESOLUTIONUNIT); // ResolutionUnit
+		        notExistingTags.Add(TiffConstants.TIFFTAG_XRESOLUTION); // XResolution
+                notExistingTags.Add(TiffConstants.TIFFTAG_YRESOLUTION); // YResolution
+		        notExistingTags.Add(TiffConstants.TIFFTAG_IMAGELENGTH); // ImageLength
+		        notExistingTags.Add(TiffConstants.TIFFTAG_IMAGEWIDTH); // ImageWidth
+                notExistingTags.Add(TiffConstants.TIFFTAG_ORIENTATION); // Orientation
+		        notExistingTags.Add(TiffConstants.TIFFTAG_FILLORDER); // FillOrder
 
                 // New entries are collected here and appended after the loop, because page.entries
                 // cannot be modified while it is being enumerated.
@@ -174,29 +174,29 @@ namespace Tiff2RalletecTiff
                     uint v = 0;
 			        entry.valOffset.ValUInt32( ref v );
 
-                    if ( entry.tag == 277)
+                    if ( entry.tag == TiffConstants.TIFFTAG_SAMPLESPERPIXEL)
                     {
-                        notExistingTags.Remove(277);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_SAMPLESPERPIXEL);
                     }
-                    else if ( entry.tag == 258)
+                    else if ( entry.tag == TiffConstants.TIFFTAG_BITSPERSAMPLE)
                     {
-                        notExistingTags.Remove(258);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_BITSPERSAMPLE);
                     }
-                    else if ( entry.tag == 262)
+                    else if ( entry.tag == TiffConstants.TIFFTAG_PHOTOMETRIC)
                     {
-                        notExistingTags.Remove(262);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_PHOTOMETRIC);
                     }
-                    else if ( entry.tag == 279)
+                    else if ( entry.tag == TiffConstants.TIFFTAG_STRIPBYTECOUNTS)
                     {
-                        notExistingTags.Remove(279);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_STRIPBYTECOUNTS);
                     }
-                    else if (entry.tag == 273)
+                    else if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS)
                     {
-                        notExistingTags.Remove(273);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_STRIPOFFSETS);
                     }
-                    else if (entry.tag == 278)
+                    else if (entry.tag == TiffConstants.TIFFTAG_ROWSPERSTRIP)
                     {
-                        notExistingTags.Remove(278);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_ROWSPERSTRIP);
                     }
                     else if (entry.tag == 254)
                     {
@@ -210,35 +210,35 @@ namespace Tiff2RalletecTiff
                     {
                         notExistingTags.Remove(293);
                     }
-                    else if (entry.tag == 296)
+                    else if (entry.tag == TiffConstants.TIFFTAG_RESOLUTIONUNIT)
                     {
-                        notExistingTags.Remove(296);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_RESOLUTIONUNIT);
                     }
-                    else if (entry.tag == 282)
+                    else if (entry.tag == TiffConstants.TIFFTAG_XRESOLUTION)
                     {
-                        notExistingTags.Remove(282);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_XRESOLUTION);
                     }
-                    else if (entry.tag == 283)
+                    else if (entry.tag == TiffConstants.TIFFTAG_YRESOLUTION)
                     {
-                        notExistingTags.Remove(283);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_YRESOLUTION);
                     }
-                    else if (entry.tag == 257)
+                    else if (entry.tag == TiffConstants.TIFFTAG_IMAGELENGTH)
                     {
-                        notExistingTags.Remove(257);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_IMAGELENGTH);
                     }
-                    else if (entry.tag == 256)
+                    else if (entry.tag == TiffConstants.TIFFTAG_IMAGEWIDTH)
                     {
-                        notExistingTags.Remove(256);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_IMAGEWIDTH);
                     }
-                    else if (entry.tag == 274)
+                    else if (entry.tag == TiffConstants.TIFFTAG_ORIENTATION)
                     {
-                        notExistingTags.Remove(274);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_ORIENTATION);
                     }
-                    else if (entry.tag == 266)
+                    else if (entry.tag == TiffConstants.TIFFTAG_FILLORDER)
                     {
-                        notExistingTags.Remove(266);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_FILLORDER);
                     }
-                    else if (entry.tag == 259)
+                    else if (entry.tag == TiffConstants.TIFFTAG_COMPRESSION)
 			        {
 				        // Group 4 needs T6Options, and Group 3 and CCITT RLE need T4Options. A
 				        // missing one is created with the profile value: T6Options 0, T4Options 1
@@ -287,8 +287,8 @@ namespace Tiff2RalletecTiff
                         // compression is seen. This stops the defaults loop from adding the
                         // options tag that does not apply to this compression, or a duplicate of
                         // one just queued.
-                        notExistingTags.Remove(259);
-                        caddyRequirement req = page.neededTags.GetTag(259);
+                        notExistingTags.Remove(TiffConstants.TIFFTAG_COMPRESSION);
+                        caddyRequirement req = page.neededTags.GetTag(TiffConstants.TIFFTAG_COMPRESSION);
                         if(req != null)req.existInPage = true;
 
                         notExistingTags.Remove(293);
@@ -391,7 +391,7 @@ namespace Tiff2RalletecTiff
                         // serialisation: count 1, and a SHORT or LONG value of the expected
                         // number. This changes the loaded page, so IsCaddy run later on the same
                         // object sees the corrected values.
-                        if (entry.tag == 277) // SamplesPerPixel
+                        if (entry.tag == TiffConstants.TIFFTAG_SAMPLESPERPIXEL) // SamplesPerPixel
                         {
                             if (entry.count > 1)
                             {
@@ -404,7 +404,7 @@ namespace Tiff2RalletecTiff
                                 entry.valOffset.val = (ushort)1;
                             }
                         }
-                        if (entry.tag == 258) // BitsPerSample
+                        if (entry.tag == TiffConstants.TIFFTAG_BITSPERSAMPLE) // BitsPerSample
                         {
                             if (entry.count > 1)
                             {
@@ -416,7 +416,7 @@ namespace Tiff2RalletecTiff
                                 entry.valOffset.val = (ushort)1;
                             }
                         }
-                        if (entry.tag == 262) // PhotometricInterpretation
+                        if (entry.tag == TiffConstants.TIFFTAG_PHOTOMETRIC) // PhotometricInterpretation
                         {
                             if (entry.count > 1)
                             {
@@ -446,11 +446,11 @@ namespace Tiff2RalletecTiff
                         }
                         // Strip offsets with more than one value are left out of the written IFD,
                         // so this entry's strip data is not written either.
-                        if (entry.tag == 273 && entry.count > 1) // not used this tag because the multistrip tag cant be processed
+                        if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS && entry.count > 1) // not used this tag because the multistrip tag cant be processed
                         {
                             continue;
                         }
-                        if (entry.tag == 296) // ResolutionUnit
+                        if (entry.tag == TiffConstants.TIFFTAG_RESOLUTIONUNIT) // ResolutionUnit
                         {
                             if (entry.count > 1)
                             {
@@ -463,7 +463,7 @@ namespace Tiff2RalletecTiff
                                 entry.valOffset.val = (ushort)2;
                             }
                         }
-                        if (entry.tag == 259) // Compression
+                        if (entry.tag == TiffConstants.TIFFTAG_COMPRESSION) // Compression
                         {
                             if (entry.count > 1)
                             {
@@ -528,7 +528,7 @@ namespace Tiff2RalletecTiff
                                 }
                             }
                         }
-                        if (entry.tag == 274) // Orientation
+                        if (entry.tag == TiffConstants.TIFFTAG_ORIENTATION) // Orientation
                         {
                             if (entry.count > 1)
                             {
@@ -541,7 +541,7 @@ namespace Tiff2RalletecTiff
                                 entry.type = 3;
                             }
                         }
-                        if (entry.tag == 266) // FillOrder
+                        if (entry.tag == TiffConstants.TIFFTAG_FILLORDER) // FillOrder
                         {
                             if (entry.count > 1)
                             {
@@ -571,7 +571,7 @@ namespace Tiff2RalletecTiff
                                     seekdataoffset += (uint)entry.multi_values.Length;
                                 }
                             }
-                            else if (entry.tag == 273)//strip offset entry is duplicated
+                            else if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS)//strip offset entry is duplicated
                             {
                                 entry.writeOffset = seekdataoffset;
                                 for (int j = 0; j < page.strips.Count; j++)
@@ -621,7 +621,7 @@ namespace Tiff2RalletecTiff
                         // revisited here.
                         writer.Seek(entry.writeOffset, SeekOrigin.Begin);
 
-                        if (entry.tag == 273)
+                        if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS)
                         {
                             for (int j = 0; j < page.strips.Count; j++)
                             {
@@ -690,7 +690,7 @@ namespace Tiff2RalletecTiff
 
                     uint v = 0;
                     entry.valOffset.ValUInt32(ref v);
-                    if (entry.tag == 277) // SamplesPerPixel
+                    if (entry.tag == TiffConstants.TIFFTAG_SAMPLESPERPIXEL) // SamplesPerPixel
                     {
                         if (entry.count > 1)
                         {
@@ -710,7 +710,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 258) // BitsPerSample
+                    if (entry.tag == TiffConstants.TIFFTAG_BITSPERSAMPLE) // BitsPerSample
                     {
                         if (entry.count > 1)
                         {
@@ -731,7 +731,7 @@ namespace Tiff2RalletecTiff
                         }
                     }
                     string expected = "0 or 1";
-                    if (entry.tag == 262) // PhotometricInterpretation
+                    if (entry.tag == TiffConstants.TIFFTAG_PHOTOMETRIC) // PhotometricInterpretation
                     {
                         if (entry.count > 1)
                         {
@@ -774,7 +774,7 @@ namespace Tiff2RalletecTiff
                         }
                     }
 
-                    if (entry.tag == 273 && entry.count > 1)// not used this tag because the multistrip tag cant be processed
+                    if (entry.tag == TiffConstants.TIFFTAG_STRIPOFFSETS && entry.count > 1)// not used this tag because the multistrip tag cant be processed
                     {
                         if (caddyErrors == null)
                             return false;
@@ -783,7 +783,7 @@ namespace Tiff2RalletecTiff
                         caddyErrors.Add(error);
                     }
 
-                    if (entry.tag == 296) // ResolutionUnit
+                    if (entry.tag == TiffConstants.TIFFTAG_RESOLUTIONUNIT) // ResolutionUnit
                     {
                         if (entry.count > 1)
                         {
@@ -803,11 +803,11 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 257) // ImageLength
+                    if (entry.tag == TiffConstants.TIFFTAG_IMAGELENGTH) // ImageLength
                     {
                         // Width and length are checked as a pair through IsA4Letter, and a count
                         // above 1 on either one is reported against tag 257.
-                        TiffEntry width_entry = page.Entry(256);
+                        TiffEntry width_entry = page.Entry(TiffConstants.TIFFTAG_IMAGEWIDTH);
                         uint width = 0;
                         width_entry.valOffset.ValUInt32(ref width);
 
@@ -830,7 +830,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 282) // XResolution
+                    if (entry.tag == TiffConstants.TIFFTAG_XRESOLUTION) // XResolution
                     {
                         if (entry.count > 1)
                         {
@@ -855,7 +855,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 283) // YResolution
+                    if (entry.tag == TiffConstants.TIFFTAG_YRESOLUTION) // YResolution
                     {
                         if (entry.count > 1)
                         {
@@ -878,7 +878,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 259) // Compression
+                    if (entry.tag == TiffConstants.TIFFTAG_COMPRESSION) // Compression
                     {
                         if (entry.count > 1)
                         {
@@ -1001,7 +1001,7 @@ namespace Tiff2RalletecTiff
                         }
                     }
 
-                    if (entry.tag == 274) // Orientation
+                    if (entry.tag == TiffConstants.TIFFTAG_ORIENTATION) // Orientation
                     {
                         if (entry.count > 1)
                         {
@@ -1021,7 +1021,7 @@ namespace Tiff2RalletecTiff
                             caddyErrors.Add(error);
                         }
                     }
-                    if (entry.tag == 266) // FillOrder
+                    if (entry.tag == TiffConstants.TIFFTAG_FILLORDER) // FillOrder
                     {
                         if (entry.count > 1)
                         {
@@ -1164,14 +1164,14 @@ namespace Tiff2RalletecTiff
         /// </summary>
         private bool ReadStrips(TiffPage page)
         {
-            TiffEntry e = page.Entry(273);
+            TiffEntry e = page.Entry(TiffConstants.TIFFTAG_STRIPOFFSETS);
             if (e == null)
                 return false;
 
             if (e.count > 1 && e.multi_values.Length <= 1)
                 return false;
 
-            TiffEntry ec = page.Entry(279);
+            TiffEntry ec = page.Entry(TiffConstants.TIFFTAG_STRIPBYTECOUNTS);
 
             // Several strips: offsets and lengths are read as SHORT or LONG arrays and widened to
             // uint. Any other type leaves the array null, and the method returns false.
