@@ -400,7 +400,7 @@ namespace Tiff2RalletecTiff
 
                             if (v != 1)
                             {
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                                 entry.valOffset.val = (ushort)1;
                             }
                         }
@@ -412,7 +412,7 @@ namespace Tiff2RalletecTiff
                             }
                             if (v != 1)
                             {
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                                 entry.valOffset.val = (ushort)1;
                             }
                         }
@@ -428,7 +428,7 @@ namespace Tiff2RalletecTiff
                             if (v != 0 && v != 1)
                             {
                                 entry.valOffset.val = (ushort)0;
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                             }
                         }
                         if (entry.tag == 254) // NewSubfileType
@@ -459,7 +459,7 @@ namespace Tiff2RalletecTiff
 
                             if (v != 2)
                             {
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                                 entry.valOffset.val = (ushort)2;
                             }
                         }
@@ -538,7 +538,7 @@ namespace Tiff2RalletecTiff
                             if (v != 1)
                             {
                                 entry.valOffset.val = (ushort)1;
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                             }
                         }
                         if (entry.tag == TiffConstants.TIFFTAG_FILLORDER) // FillOrder
@@ -550,7 +550,7 @@ namespace Tiff2RalletecTiff
 
                             if (v != 1)
                             {
-                                entry.type = 3;
+                                entry.type = TiffConstants.TIFF_SHORT;
                                 entry.valOffset.val = (ushort)1;
                             }
                         }
@@ -562,7 +562,7 @@ namespace Tiff2RalletecTiff
                         byte[] value = new byte[12];
                         if (entry.count == 1)
                         {
-                            if (entry.type == 5 || entry.type == 10)
+                            if (entry.type == TiffConstants.TIFF_RATIONAL || entry.type == 10)
                             {
                                 entry.writeOffset = seekdataoffset;
                                 if (entry.WriteEntry(flags, entry.writeOffset, ref value))
