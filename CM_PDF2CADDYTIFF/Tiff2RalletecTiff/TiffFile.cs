@@ -243,7 +243,7 @@ namespace Tiff2RalletecTiff
 				        // Group 4 needs T6Options, and Group 3 and CCITT RLE need T4Options. A
 				        // missing one is created with the profile value: T6Options 0, T4Options 1
 				        // for Group 3, and T4Options 0 for CCITT RLE.
-				        if ( v == 4 )
+				        if ( v == TiffConstants.COMPRESSION_CCITTFAX4 )
 				        {
                             TiffEntry t6OptionsEntry = page.Entry(293);
 					        if ( t6OptionsEntry == null)
@@ -474,7 +474,7 @@ namespace Tiff2RalletecTiff
                             // with it. For Group 4 a missing T6Options is tolerated. For Groups 3
                             // and RLE, T4Options is expected to exist, having been inserted above
                             // if absent.
-                            if (v == 4)
+                            if (v == TiffConstants.COMPRESSION_CCITTFAX4)
                             {
                                 TiffEntry toeditEntry = page.Entry(293);
                                 if (toeditEntry != null)
@@ -897,7 +897,7 @@ namespace Tiff2RalletecTiff
                         {
                             case 1:
                                 break;
-                            case 4:
+                            case TiffConstants.COMPRESSION_CCITTFAX4:
                                 {
                                     TiffEntry entry_options = page.Entry(293);
                                     if (entry_options == null)
