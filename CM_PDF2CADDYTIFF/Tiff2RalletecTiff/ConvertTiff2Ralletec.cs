@@ -101,9 +101,9 @@ namespace Tiff2RalletecTiff
 
             try
             {
-                foreach (string i in tiffPaths)
+                foreach (string tiffPath in tiffPaths)
                 {
-                    if (!Tiff2RalletecTiff(i,i))
+                    if (!Tiff2RalletecTiff(tiffPath,tiffPath))
                         return false;
                 }
 
