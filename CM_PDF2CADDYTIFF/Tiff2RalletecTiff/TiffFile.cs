@@ -10,7 +10,7 @@ namespace Tiff2RalletecTiff
         public MemoryStream tiffFile = null;
 
         private byte[] flags = new byte[2];
-        private byte[] bytesFiles = null;
+        private byte[] fileBytes = null;
         private List<TiffPage> pages = new List<TiffPage>();
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace Tiff2RalletecTiff
         /// <summary>
         /// Loads the whole file into memory, validates the header and parses every page. Returns
         /// false if a file is already open or the file is missing, empty or not a TIFF. The memory
-        /// stream is closed before returning, and only the parsed pages and bytesFiles remain.
+        /// stream is closed before returning, and only the parsed pages and fileBytes remain.
         /// </summary>
         public bool Open(string path)
         {
@@ -1070,15 +1070,15 @@ namespace Tiff2RalletecTiff
             if (!File.Exists(path))
                 return false;
 
-            bytesFiles = File.ReadAllBytes(path);
+            fileBytes = File.ReadAllBytes(path);
 
-            if (bytesFiles == null)
+            if (fileBytes == null)
                 return false;
 
-            if (bytesFiles.Length <= 0)
+            if (fileBytes.Length <= 0)
                 return false;
 
-            tiffFile = new MemoryStream(bytesFiles);
+            tiffFile = new MemoryStream(fileBytes);
 
             if (!CheckTiff())
             {
@@ -1305,7 +1305,7 @@ namespace Tiff2RalletecTiff
                 tiffFile.Dispose();
                 tiffFile = null;
             }
-            bytesFiles = null;
+            fileBytes = null;
         }
 
         /// <summary>
@@ -1714,15 +1714,15 @@ namespace Tiff2RalletecTiff
         /// </summary>
         bool CheckTiff()
         {
-            if (bytesFiles == null)
+            if (fileBytes == null)
                 return false;
-            if (bytesFiles.Length < 8)
+            if (fileBytes.Length < 8)
                 return false;
 
             // flags must be set before TiffUInt16 below, because every reader relies on it for the
             // byte order.
-            flags[0] = bytesFiles[0];
-            flags[1] = bytesFiles[1];
+            flags[0] = fileBytes[0];
+            flags[1] = fileBytes[1];
 
             if (flags[0] != 'I' || flags[1] != 'I')
             {
