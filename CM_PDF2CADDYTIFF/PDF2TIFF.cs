@@ -135,7 +135,7 @@ namespace CM_PDF2CADDYTIFF
 
                         using (GdPictureImaging oGdPictureImaging = new GdPictureImaging())
                         {
-                            int ouput_dpi = converterProfile.ConversionPdf2ImageDpi;
+                            int output_dpi = converterProfile.ConversionPdf2ImageDpi;
                             // Rendering at 600 DPI and halving with bicubic filtering gives
                             // smoother edges than rendering straight at 300. After this the page
                             // size is worked out at 300 DPI.
@@ -145,7 +145,7 @@ namespace CM_PDF2CADDYTIFF
                                 int ow = oGdPictureImaging.GetWidth(oimage)/2;
                                 int oh = oGdPictureImaging.GetHeight(oimage)/2;
                                 oGdPictureImaging.Resize(oimage, ow, oh, InterpolationMode.HighQualityBicubic);
-                                ouput_dpi = 300;
+                                output_dpi = 300;
 
                             }
 
@@ -153,8 +153,8 @@ namespace CM_PDF2CADDYTIFF
                             {
                                 // A4 is 8.26 x 11.69 inches, plus 2 pixels of margin. For example,
                                 // at 300 DPI that is 2480 x 3509 pixels.
-                                int A4W = (int)(8.26F * ouput_dpi) + 2;
-                                int A4H = (int)(11.69F * ouput_dpi) + 2;
+                                int A4W = (int)(8.26F * output_dpi) + 2;
+                                int A4H = (int)(11.69F * output_dpi) + 2;
                                 // A square or portrait render gives a portrait page. A wider
                                 // render swaps the sides to give landscape.
                                 if (oGdPictureImaging.GetWidth(oimage) <= oGdPictureImaging.GetHeight(oimage))
@@ -173,8 +173,8 @@ namespace CM_PDF2CADDYTIFF
                                 // Any PageFormat other than exactly "A4", including an empty
                                 // value, is treated as Letter. For example, at 300 DPI that is
                                 // 2552 x 3302 pixels.
-                                int LetterW = (int)(8.5F * ouput_dpi) + 2;
-                                int LetterH = (int)(11F * ouput_dpi) + 2;
+                                int LetterW = (int)(8.5F * output_dpi) + 2;
+                                int LetterH = (int)(11F * output_dpi) + 2;
                                 if (oGdPictureImaging.GetWidth(oimage) <= oGdPictureImaging.GetHeight(oimage))
                                 {
                                     w = LetterW;
@@ -189,8 +189,8 @@ namespace CM_PDF2CADDYTIFF
                             // The white canvas carries the output DPI, so the page size in inches
                             // stays correct after drawing.
                             int oimageWhite = oGdPictureImaging.CreateNewGdPictureImage(w, h, PixelFormat.Format32bppPArgb, Color.White);
-                            oGdPictureImaging.SetHorizontalResolution(oimageWhite, ouput_dpi);
-                            oGdPictureImaging.SetVerticalResolution(oimageWhite, ouput_dpi);
+                            oGdPictureImaging.SetHorizontalResolution(oimageWhite, output_dpi);
+                            oGdPictureImaging.SetVerticalResolution(oimageWhite, output_dpi);
 
                             int pdf_w = oGdPictureImaging.GetWidth(oimage);
                             int pdf_h = oGdPictureImaging.GetHeight(oimage);
@@ -273,16 +273,16 @@ namespace CM_PDF2CADDYTIFF
                                 // Convert the Bitmap to GdPictureImage
                                 oimageToTiff = oGdPictureImaging.CreateGdPictureImageFromBitmap(outBMP);
                                 //In case the pdf->tiff conversion was done to 600 dpi, scale the image before saving if SmallerFiles option is selected
-                                if(ouput_dpi==600 && converterProfile.SmallerFiles)
+                                if(output_dpi==600 && converterProfile.SmallerFiles)
                                 {
                                     oGdPictureImaging.Resize(oimageToTiff, oGdPictureImaging.GetWidth(oimageToTiff)/2, 
                                         oGdPictureImaging.GetHeight(oimageToTiff)/2, InterpolationMode.NearestNeighbor);
-                                    ouput_dpi = 300;
+                                    output_dpi = 300;
                                 }
 
                                 // Save to a TIFF file with the DPI of its pixels
-                                oGdPictureImaging.SetHorizontalResolution(oimageToTiff, ouput_dpi);
-                                oGdPictureImaging.SetVerticalResolution(oimageToTiff, ouput_dpi);
+                                oGdPictureImaging.SetHorizontalResolution(oimageToTiff, output_dpi);
+                                oGdPictureImaging.SetVerticalResolution(oimageToTiff, output_dpi);
 
                                 //GDPicture Watermark functionality
                                 if(!Test())
