@@ -228,12 +228,12 @@ namespace CM_PDF2CADDYTIFF
                             try
                             {
                                 // Output file name
-                                string fileNumer = i.ToString();
+                                string fileNumber = i.ToString();
                                 // Eight-digit zero padding keeps the files in page order when
                                 // sorted by name, for example page 12 becomes 00000012.tif. Files
                                 // with the same name in outputFolder are overwritten.
-                                fileNumer = fileNumer.PadLeft(8, '0');
-                                string outfile = Path.Combine(outputFolder, fileNumer + ".tif");
+                                fileNumber = fileNumber.PadLeft(8, '0');
+                                string outfile = Path.Combine(outputFolder, fileNumber + ".tif");
 
                                 // Convert to Bitmap with a 24bppRgb pixel format
                                 Bitmap bmp = oGdPictureImaging.GetBitmapFromGdPictureImage(oimageWhite);
