@@ -256,7 +256,7 @@ namespace CM_PDF2CADDYTIFF
 
                                 // Convert to black and white using the AForge dithering extension
 
-                                Bitmap bmp_preditering = bmp;
+                                Bitmap bmp_predithering = bmp;
                                 // Floyd-Steinberg dithering in AForge takes an 8-bit grayscale
                                 // image, so the RMY grayscale step has to come first.
                                 bmp = Grayscale.CommonAlgorithms.RMY.Apply(bmp);
@@ -267,8 +267,8 @@ namespace CM_PDF2CADDYTIFF
                                 // The intermediate grayscale bitmap and the 24bpp bitmap are both
                                 // disposed here; only outBMP is kept for the finally block.
                                 bmp.Dispose();
-                                bmp = bmp_preditering;
-                                bmp_preditering.Dispose();
+                                bmp = bmp_predithering;
+                                bmp_predithering.Dispose();
 
                                 // Convert the Bitmap to GdPictureImage
                                 oimageToTiff = oGdPictureImaging.CreateGdPictureImageFromBitmap(outBMP);
