@@ -249,9 +249,9 @@ namespace CM_PDF2CADDYTIFF
                                 {
                                     // The AForge filters below need 24bppRgb input. The clone is
                                     // made before the source is disposed.
-                                    Bitmap clone = bmp;
+                                    Bitmap source = bmp;
                                     bmp = AForge.Imaging.Image.Clone(bmp, PixelFormat.Format24bppRgb);
-                                    clone.Dispose();
+                                    source.Dispose();
                                 }
 
                                 // Convert to black and white using the AForge dithering extension
