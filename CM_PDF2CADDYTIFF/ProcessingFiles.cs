@@ -68,7 +68,7 @@ namespace CM_PDF2CADDYTIFF
                 // Without MakeSubfolderEachFile every archived file lands flat in ArchiveFolder,
                 // and same-named files overwrite earlier ones because the copies use
                 // overwrite=true.
-                string achiveFolder = currentProfile.ArchiveFolder;
+                string archiveFolder = currentProfile.ArchiveFolder;
                 if (currentProfile.MakeSubfolderEachFile)
                 {
                     string fileFolderName = "";
@@ -95,17 +95,17 @@ namespace CM_PDF2CADDYTIFF
                         index++;
                         fileFolderNameFinal = String.Format ("{0}_{1:00}", fileFolderName, index);
                     }
-                    achiveFolder = Path.Combine (currentProfile.ArchiveFolder, fileFolderNameFinal);
+                    archiveFolder = Path.Combine (currentProfile.ArchiveFolder, fileFolderNameFinal);
                 }
-                if (!Directory.Exists (achiveFolder))
-                    Directory.CreateDirectory (achiveFolder);
+                if (!Directory.Exists (archiveFolder))
+                    Directory.CreateDirectory (archiveFolder);
                 if (File.Exists (pdfPath))
                 {
                     // Copy then delete instead of a move, so an existing archived file of the same
                     // name is overwritten and the source is removed only after the copy succeeds.
-                    File.Copy (pdfPath, Path.Combine (achiveFolder, Path.GetFileName (pdfPath)), true);
+                    File.Copy (pdfPath, Path.Combine (archiveFolder, Path.GetFileName (pdfPath)), true);
                     File.Delete (pdfPath);
-                    log.WriteLine (Properties.Resources.strPDFArchived + " {0}", Path.Combine (achiveFolder, Path.GetFileName (pdfPath)));
+                    log.WriteLine (Properties.Resources.strPDFArchived + " {0}", Path.Combine (archiveFolder, Path.GetFileName (pdfPath)));
                 }
                 // The TIFF pages are copied but not deleted, so they also stay in the output
                 // folder.
@@ -113,8 +113,8 @@ namespace CM_PDF2CADDYTIFF
                 {
                     if (File.Exists (path))
                     {
-                        File.Copy (path, Path.Combine (achiveFolder, Path.GetFileName (path)), true);
-                        log.WriteLine (Properties.Resources.strFileArchived + " {0}", Path.Combine (achiveFolder, Path.GetFileName (path)));
+                        File.Copy (path, Path.Combine (archiveFolder, Path.GetFileName (path)), true);
+                        log.WriteLine (Properties.Resources.strFileArchived + " {0}", Path.Combine (archiveFolder, Path.GetFileName (path)));
                     }
                 }
             }
