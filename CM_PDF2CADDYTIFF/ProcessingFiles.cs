@@ -29,7 +29,7 @@ namespace CM_PDF2CADDYTIFF
         private ConverterProfile currentProfile = new ConverterProfile ();
         private PDF2TIFF pdfaToTif = new PDF2TIFF ();
         private ConvertTiff2Ralletec tiffToCaddy = new ConvertTiff2Ralletec ();
-        private XmlDocument xdd = new XmlDocument ();
+        private XmlDocument profileDocument = new XmlDocument ();
 
         private ParallelProcessing parallelProcessing = new ParallelProcessing ();
 
@@ -188,8 +188,8 @@ namespace CM_PDF2CADDYTIFF
             // effect on the next file without a restart. A missing or malformed file throws here,
             // before the try block below.
             profilePath = Path.Combine (ConverterProfile.profilesFolder, defaultProfile + ".xml");
-            xdd.Load (profilePath);
-            currentProfile.LoadXML (xdd.DocumentElement);
+            profileDocument.Load (profilePath);
+            currentProfile.LoadXML (profileDocument.DocumentElement);
             log.WriteLine ("CONVERTER_PROFILE: {0}.", profilePath);
 
             pdfaToTif.PdfaPathFile = pdfPath;
