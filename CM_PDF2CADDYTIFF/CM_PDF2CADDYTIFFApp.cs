@@ -172,8 +172,8 @@ namespace CM_PDF2CADDYTIFF
                 // A fresh profile and ProcessingFiles per file keep parallel workers from sharing
                 // converter state.
                 ConverterProfile profile = new ConverterProfile ();
-                PDF2TIFF pro = new PDF2TIFF ();
-                pro.PdfaPathFile = pdfFilePath;
+                PDF2TIFF pdf2Tiff = new PDF2TIFF ();
+                pdf2Tiff.PdfaPathFile = pdfFilePath;
 
                 processing.Log = log;
                 processing.ParallelProcessing = parallel;
