@@ -425,7 +425,6 @@ namespace CM_PDF2CADDYTIFF
         /// </summary>
         private int CleanUpTempFiles()
         {
-            int success = 0;
             if (Directory.Exists(tempDirectory))
             {
                 DirectoryInfo di = new DirectoryInfo(tempDirectory);
@@ -436,7 +435,7 @@ namespace CM_PDF2CADDYTIFF
                     fi.Delete();
                 }
             }
-            return success;
+            return 0;
         }
 
 
