@@ -288,8 +288,8 @@ namespace CM_PDF2CADDYTIFF
             {
                 try
                 {
-                    // Waits up to 7 for the workers to end. Whatever happens, the references are
-                    // dropped and the temp files removed, so Start must build everything anew.
+                    // Waits up to 7 seconds for the workers to end. Whatever happens, the references
+                    // are dropped and the temp files removed, so Start must build everything anew.
                     parallel.Stop(7);
                 }
                 catch { }
