@@ -46,13 +46,13 @@ namespace CM_PDF2CADDYTIFF
             #region Folders section
             // The default input, output and error folders are kept under the common application
             // data folder, in a PDF2TIFF subfolder shared by all users.
-            string ProgramData = Folders.GetCommonAppDataFolder();
-            ProgramData = Path.Combine(ProgramData, "PDF2TIFF");
+            string programData = Folders.GetCommonAppDataFolder();
+            programData = Path.Combine(programData, "PDF2TIFF");
 
             foldersSection = AddSection("Folders", true, "Input/Output/Archive/Error folder");
-            foldersSection.AddProperty("InputFolder", typeof(string), Path.Combine(ProgramData, "Input"));
-            foldersSection.AddProperty("OutputFolder", typeof(string), Path.Combine(ProgramData, "Output"));
-            foldersSection.AddProperty("ErrorFolder", typeof(string), Path.Combine(ProgramData,"Error"));
+            foldersSection.AddProperty("InputFolder", typeof(string), Path.Combine(programData, "Input"));
+            foldersSection.AddProperty("OutputFolder", typeof(string), Path.Combine(programData, "Output"));
+            foldersSection.AddProperty("ErrorFolder", typeof(string), Path.Combine(programData,"Error"));
             #endregion
 
             #region Default Profile section
