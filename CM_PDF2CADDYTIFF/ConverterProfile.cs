@@ -128,8 +128,7 @@ namespace CM_PDF2CADDYTIFF
 
         public static string GetDefaultPath()
         {
-            string filePath = Path.Combine(profilesFolder, "Default.xml");
-            return filePath;
+            return Path.Combine(profilesFolder, "Default.xml");
         }
 
         /// <summary>
