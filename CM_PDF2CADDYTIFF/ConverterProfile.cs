@@ -441,12 +441,12 @@ namespace CM_PDF2CADDYTIFF
             if (settings.HasAttribute(strDeleteInput))
             {
                 // bool.Parse accepts "True" or "False" in any case. Anything else throws.
-                deleteInput = bool.Parse(settings.Attributes[strDeleteInput].Value.ToString());
+                deleteInput = bool.Parse(settings.Attributes[strDeleteInput].Value);
             }
 
             if (settings.HasAttribute(strArchiveInput))
             {
-                archiveInput = bool.Parse(settings.Attributes[strArchiveInput].Value.ToString());
+                archiveInput = bool.Parse(settings.Attributes[strArchiveInput].Value);
             }
 
             if (settings.HasAttribute(strArchiveFolder))
@@ -456,22 +456,22 @@ namespace CM_PDF2CADDYTIFF
 
             if (settings.HasAttribute(strMakeSubfolderEachFile))
             {
-                makeSubfolderEachFile = bool.Parse(settings.Attributes[strMakeSubfolderEachFile].Value.ToString());
+                makeSubfolderEachFile = bool.Parse(settings.Attributes[strMakeSubfolderEachFile].Value);
             }
 
             if (settings.HasAttribute(strIsDefault))
             {
-                isDefault = bool.Parse(settings.Attributes[strIsDefault].Value.ToString());
+                isDefault = bool.Parse(settings.Attributes[strIsDefault].Value);
             }
 
             if (settings.HasAttribute(strSmallerFiles))
             {
-                smallerFiles = bool.Parse(settings.Attributes[strSmallerFiles].Value.ToString());
+                smallerFiles = bool.Parse(settings.Attributes[strSmallerFiles].Value);
             }
 
             if (settings.HasAttribute(strBetterQuality))
             {
-                betterQuality = bool.Parse(settings.Attributes[strBetterQuality].Value.ToString());
+                betterQuality = bool.Parse(settings.Attributes[strBetterQuality].Value);
             }
 
             // Name is read last. GetProfiles still overrides it with the file name.
