@@ -123,7 +123,7 @@ namespace CM_PDF2CADDYTIFF
                 return false;
             }
 
-            bool duplicateNAme = false;
+            bool duplicateName = false;
             string selectedprofile = textProfileName.Text.Trim();
             if (selectedprofile.Length > 0)
             {
@@ -133,14 +133,14 @@ namespace CM_PDF2CADDYTIFF
                 {
                     if (p.ToLower() == textProfileName.Text.Trim().ToLower())
                     {
-                        duplicateNAme = true;
+                        duplicateName = true;
                         break;
                     }
                 }
             }
             // A duplicate is rejected for a new profile, and for an edited one unless it is its own
             // name, which is already in names.
-            if (duplicateNAme && (this.newProfile || currentProfile.ToLower() != selectedprofile.ToLower()))
+            if (duplicateName && (this.newProfile || currentProfile.ToLower() != selectedprofile.ToLower()))
             {
                 Utils.DisplayMessage(Resources.strTypeDifferentProfilename);
                 this.textProfileName.Focus();
