@@ -106,8 +106,8 @@ namespace CM_PDF2CADDYTIFF
         /// </summary>
         public bool validateFields()
         {
-            string tmp = this.textProfileName.Text.Trim();
-            if (string.IsNullOrEmpty(tmp))
+            string trimmedName = this.textProfileName.Text.Trim();
+            if (string.IsNullOrEmpty(trimmedName))
             {
                 Utils.DisplayMessage("Please type a profile name.");
                 this.textProfileName.Focus();
@@ -116,7 +116,7 @@ namespace CM_PDF2CADDYTIFF
 
             // The profile name becomes a file name, so characters that are invalid in file names
             // are rejected.
-            if (!Utils.IsValidFileName(tmp))
+            if (!Utils.IsValidFileName(trimmedName))
             {
                 Utils.DisplayMessage(Resources.strInvalidCharsProfilename);
                 this.textProfileName.Focus();
