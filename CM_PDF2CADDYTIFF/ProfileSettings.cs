@@ -124,8 +124,8 @@ namespace CM_PDF2CADDYTIFF
             }
 
             bool duplicateName = false;
-            string selectedprofile = textProfileName.Text.Trim();
-            if (selectedprofile.Length > 0)
+            string selectedProfile = textProfileName.Text.Trim();
+            if (selectedProfile.Length > 0)
             {
                 // Names are compared case-insensitively, so "Draft" matches "draft". Every entry
                 // in names must be non-null.
@@ -140,7 +140,7 @@ namespace CM_PDF2CADDYTIFF
             }
             // A duplicate is rejected for a new profile, and for an edited one unless it is its own
             // name, which is already in names.
-            if (duplicateName && (this.newProfile || currentProfile.ToLower() != selectedprofile.ToLower()))
+            if (duplicateName && (this.newProfile || currentProfile.ToLower() != selectedProfile.ToLower()))
             {
                 Utils.DisplayMessage(Resources.strTypeDifferentProfilename);
                 this.textProfileName.Focus();
