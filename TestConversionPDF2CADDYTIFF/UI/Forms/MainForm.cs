@@ -409,10 +409,10 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         {
             // The counters stay zero unless the service is started, so the status control shows
             // zeros while the service is stopped.
-            var cntProcessing = 0;
-            var MBytesProcessing = 0;
-            var cntToday = 0;
-            string todayDate = "";
+            var totalFiles = 0;
+            var processedFiles = 0;
+            var errors = 0;
+            string currentFile = "";
             // Update Tray
             string statusText = "";
             string remoteStatus = "";
@@ -421,8 +421,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             if (ServiceStatusMon.IsStarted)
             {
                 ni.Icon = Resources.CM_PDF2CADDYTIFF;
-                app.GetStatisticsRemote(out cntProcessing, out MBytesProcessing, out cntToday, out todayDate);
-                if (cntProcessing == 0) remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strWaiting);
+                app.GetStatisticsRemote(out totalFiles, out processedFiles, out errors, out currentFile);
+                if (totalFiles == 0) remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strWaiting);
                 else remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strProcessing);
             }
             else if (ServiceStatusMon.IsStopped)
@@ -430,7 +430,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                 remoteStatus = Resources.strStopped;
                 ni.Icon = trayStop;
             }
-            statusControl.UpdateStats(cntProcessing, MBytesProcessing, cntToday, todayDate);
+            statusControl.UpdateStats(totalFiles, processedFiles, errors, currentFile);
             // On .NET Framework, NotifyIcon.Text longer than 63 characters throws. The title plus
             // a localized status must stay within that limit.
             ni.Text = Resources.strAppTitle + "(" + remoteStatus + ")";
