@@ -414,7 +414,6 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             var errors = 0;
             string currentFile = "";
             // Update Tray
-            string statusText = "";
             string remoteStatus = "";
             // If the service is neither started nor stopped, the tray icon is left unchanged and
             // the status text stays empty.
