@@ -326,7 +326,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                 // stopped.
                 mnuStart.Enabled = this.btnSaveSettings.Enabled = btnStart.Enabled;
                 mnuStop.Enabled = btnStop.Enabled;
-                UpdateThings();
+                UpdateStatus();
             }
             catch (Exception ex)
             {
@@ -405,7 +405,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             catch (Exception ex) { Utils.DisplayError("Cannot save the settings - ", ex); }           
         }
 
-        void UpdateThings()
+        void UpdateStatus()
         {
             // The counters stay zero unless the service is started, so the status control shows
             // zeros while the service is stopped.
