@@ -571,7 +571,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             get { return ni.Visible; }
         }
 
-        public void ShowBallon( string text, ToolTipIcon icon )
+        public void ShowBalloon( string text, ToolTipIcon icon )
         {
             ni.BalloonTipText = text;
             ni.BalloonTipTitle = Resources.strAppTitle;
