@@ -88,7 +88,7 @@ namespace PDF2CADDYTIFF.Tests
                 form = new MainForm(app, new CommonAboutControl("PDF2CADDYTIFF", "1.0.0.0"));
                 form.Show();
                 Application.DoEvents();
-                Assert.True(Ui.Field<SplashControl>(form, "sp").Visible);
+                Assert.True(Ui.Field<SplashControl>(form, "splashControl").Visible);
                 Assert.False(Ui.Field<SplitContainer>(form, "splitContainer").Visible);
 
                 Ui.PumpUntil(() => Nav.Items.Count == 6, "six pages");

@@ -31,7 +31,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         /// </summary>
         internal static bool isLanguageChanging = false;
         static string settingsFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\PDF2TIFF";
-        SplashControl sp = new SplashControl();
+        SplashControl splashControl = new SplashControl();
         Timer trayAnimate = new Timer();
 
         NotifyIcon ni = new NotifyIcon();
@@ -442,10 +442,10 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             // runs.
             splitContainer.Visible = false;
             mainToolStrip.Visible = false;            
-            sp.Dock = DockStyle.Fill;
-            this.Controls.Add(sp);            
-            sp.Start();
-            sp.SetStatus(Resources.strStatus1);
+            splashControl.Dock = DockStyle.Fill;
+            this.Controls.Add(splashControl);            
+            splashControl.Start();
+            splashControl.SetStatus(Resources.strStatus1);
         }
 
         // After the form UI will be initialized.
@@ -453,14 +453,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         {
             splitContainer.Visible = true;
             mainToolStrip.Visible = true;
-            sp.Stop();
+            splashControl.Stop();
         }
 
         // The real form UI inicialization.
         void InitUI()
         {
             // Update splash status
-            sp.SetStatus(Resources.strStatus3);
+            splashControl.SetStatus(Resources.strStatus3);
 
             foldersControl = new FoldersControl();
             foldersControl.Init(app);
