@@ -115,7 +115,7 @@ namespace PDF2CADDYTIFF.Tests
 
                 Ui.Answering(() => Button("btnStart").PerformClick(), new[] { DialogResult.Yes });
                 Ui.PumpUntil(() => Button("btnStop").Enabled && !Button("btnStart").Enabled && !Button("btnSaveSettings").Enabled, "only Stop enabled");
-                Assert.Equal("PDF2CADDYTIFF(Started / waiting)", Ui.Field<NotifyIcon>(form, "ni").Text);
+                Assert.Equal("PDF2CADDYTIFF(Started / waiting)", Ui.Field<NotifyIcon>(form, "notifyIcon").Text);
 
                 TestFiles.WritePdf(Path.Combine(app.Config.InputFolder, "ui-job.pdf"), 1);
                 Label processed = Ui.Field<Label>(Ui.Field<StatusControl>(form, "statusControl"), "lblProcessedValue");
@@ -124,7 +124,7 @@ namespace PDF2CADDYTIFF.Tests
                 Ui.Answering(() => Button("btnStop").PerformClick(), new[] { DialogResult.Yes });
                 Assert.Equal("Do you want to stop the service?", Ui.Messages.Single());
                 Ui.PumpUntil(() => Button("btnStart").Enabled, "Start enabled");
-                Assert.Equal("PDF2CADDYTIFF(Stopped)", Ui.Field<NotifyIcon>(form, "ni").Text);
+                Assert.Equal("PDF2CADDYTIFF(Stopped)", Ui.Field<NotifyIcon>(form, "notifyIcon").Text);
             });
         }
 

@@ -34,7 +34,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         SplashControl splashControl = new SplashControl();
         Timer trayAnimate = new Timer();
 
-        NotifyIcon ni = new NotifyIcon();
+        NotifyIcon notifyIcon = new NotifyIcon();
         Icon trayWait = Resources.TrayWaiting16;
         Icon trayStop = Resources.PDF2CADDYTIFFICON_stopped;
 
@@ -250,7 +250,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             this.aboutControl = aboutControl;         
             
             // The status control gets the same NotifyIcon that this form animates and disposes.
-            statusControl.Init(app, ni);
+            statusControl.Init(app, notifyIcon);
             // This name must match the installed service. AppOptionsControl passes the same name
             // to the service account configuration.
             ServiceStatusMon.SvcName = "CMPDF2TIFF";
@@ -274,7 +274,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             };
             btnSaveSettings.Click += (e, t) => { SaveSettings(); };
 
-            ni.DoubleClick += (e, t) =>
+            notifyIcon.DoubleClick += (e, t) =>
             {
                 // A double-click on a visible window hides it if HideWhenMinimize is set, and
                 // otherwise brings it to the front. A hidden window is shown and is restored only
@@ -309,7 +309,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                 // The index is wrapped both before and after use, so it stays in 0..5. The
                 // processingIcons array must therefore hold exactly six icons.
                 if (currentIconPos > 5) currentIconPos = 0;            
-                ni.Icon = processingIcons[currentIconPos++];
+                notifyIcon.Icon = processingIcons[currentIconPos++];
                 if (currentIconPos > 5) currentIconPos = 0;
             };          
         }
@@ -419,7 +419,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             // the status text stays empty.
             if (ServiceStatusMon.IsStarted)
             {
-                ni.Icon = Resources.CM_PDF2CADDYTIFF;
+                notifyIcon.Icon = Resources.CM_PDF2CADDYTIFF;
                 app.GetStatisticsRemote(out totalFiles, out processedFiles, out errors, out currentFile);
                 if (totalFiles == 0) remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strWaiting);
                 else remoteStatus = String.Format("{0} / {1}", Resources.strStarted, Resources.strProcessing);
@@ -427,12 +427,12 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             else if (ServiceStatusMon.IsStopped)
             {
                 remoteStatus = Resources.strStopped;
-                ni.Icon = trayStop;
+                notifyIcon.Icon = trayStop;
             }
             statusControl.UpdateStats(totalFiles, processedFiles, errors, currentFile);
             // On .NET Framework, NotifyIcon.Text longer than 63 characters throws. The title plus
             // a localized status must stay within that limit.
-            ni.Text = Resources.strAppTitle + "(" + remoteStatus + ")";
+            notifyIcon.Text = Resources.strAppTitle + "(" + remoteStatus + ")";
         }
 
         // Before the form UI will be initialized.
@@ -496,14 +496,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             navigationControl.LeftHeaderText = Resources.strAppTitle;
 
             statusControl.BackColor = SystemColors.Control;
-            ni.Icon = Resources.CM_PDF2CADDYTIFF;
-            ni.ContextMenuStrip = ctxTray;
+            notifyIcon.Icon = Resources.CM_PDF2CADDYTIFF;
+            notifyIcon.ContextMenuStrip = ctxTray;
 
             // The NotifyIcon always gets its icon and menu, but it appears only when the tray
             // option is on.
             if (app.Config.TrayIcon)
             {
-                ni.Visible = true;
+                notifyIcon.Visible = true;
             }
         }
 
@@ -556,29 +556,29 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
-            if (ni != null)
+            if (notifyIcon != null)
             {
                 // The icon is hidden before disposal so it leaves the notification area right
                 // away.
-                ni.Visible = false;
-                ni.Dispose();               
+                notifyIcon.Visible = false;
+                notifyIcon.Dispose();               
             }            
         }       
 
         public bool TrayIcon
         {
-            set { ni.Visible = value; }
-            get { return ni.Visible; }
+            set { notifyIcon.Visible = value; }
+            get { return notifyIcon.Visible; }
         }
 
         public void ShowBalloon( string text, ToolTipIcon icon )
         {
-            ni.BalloonTipText = text;
-            ni.BalloonTipTitle = Resources.strAppTitle;
-            ni.BalloonTipIcon = icon;
+            notifyIcon.BalloonTipText = text;
+            notifyIcon.BalloonTipTitle = Resources.strAppTitle;
+            notifyIcon.BalloonTipIcon = icon;
             // The timeout is only a request; Windows applies its own minimum and maximum display
             // times.
-            ni.ShowBalloonTip( 500 );
+            notifyIcon.ShowBalloonTip( 500 );
         }
 
         int currentIconPos = 0;
