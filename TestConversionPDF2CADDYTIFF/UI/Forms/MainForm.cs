@@ -260,21 +260,21 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             Application.Idle += new EventHandler(Application_Idle);
             Utils.AppTitle = Resources.strAppTitle;
 
-            btnStart.Click += (e, t) => { Start(); };
-            btnStop.Click += (e, t) => { Stop(); };
-            mnuStart.Click += (e, t) => { Start(); };
-            mnuStop.Click += (e, t) => { Stop(); };
-            mnuExit.Click += (e,t)=> { Close(); };
-            mnuOpen.Click += (e, t) =>
+            btnStart.Click += (sender, e) => { Start(); };
+            btnStop.Click += (sender, e) => { Stop(); };
+            mnuStart.Click += (sender, e) => { Start(); };
+            mnuStop.Click += (sender, e) => { Stop(); };
+            mnuExit.Click += (sender, e) => { Close(); };
+            mnuOpen.Click += (sender, e) =>
             {
                 Visible = true;
                 WindowState = FormWindowState.Normal;
                 this.Activate();
                 this.Focus();
             };
-            btnSaveSettings.Click += (e, t) => { SaveSettings(); };
+            btnSaveSettings.Click += (sender, e) => { SaveSettings(); };
 
-            notifyIcon.DoubleClick += (e, t) =>
+            notifyIcon.DoubleClick += (sender, e) =>
             {
                 // A double-click on a visible window hides it if HideWhenMinimize is set, and
                 // otherwise brings it to the front. A hidden window is shown and is restored only
@@ -304,7 +304,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             };
 
             trayAnimate.Interval = 150;
-            trayAnimate.Tick += (e, t) =>
+            trayAnimate.Tick += (sender, e) =>
             {                
                 // The index is wrapped both before and after use, so it stays in 0..5. The
                 // processingIcons array must therefore hold exactly six icons.
@@ -473,7 +473,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
 
             appOptionsControl = new AppOptionsControl();
             appOptionsControl.Init(app, this);            
-            appOptionsControl.LanguageChanged += (e, t) => 
+            appOptionsControl.LanguageChanged += (sender, e) => 
             {
                 isLanguageChanging = true;
                 // The thread culture has already been switched by AppOptionsControl, so this
