@@ -337,8 +337,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         void Start()
         {            
             navigationControl.Validate();
-            string msg = Resources.strStartService;
-            if (!Utils.AskYesNo(msg)) return;
+            if (!Utils.AskYesNo(Resources.strStartService)) return;
             // if not startet ... start the service now
             if (!ServiceStatusMon.StartService())
             {
@@ -348,8 +347,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         }
         void Stop()
         {
-            string msg = Resources.strStopService;
-            if (!Utils.AskYesNo(msg)) return;
+            if (!Utils.AskYesNo(Resources.strStopService)) return;
             if (!ServiceStatusMon.StopService())
             {
                 MessageBox.Show("The service can not be stoped.");
@@ -547,10 +545,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             {
                 return;
             }
-            string msg = "";                 
-            msg = Resources.strAskExit;
             // Answering No cancels every close, including one from the tray Exit item.
-            if (!Utils.AskYesNo(msg)) e.Cancel = true;                
+            if (!Utils.AskYesNo(Resources.strAskExit)) e.Cancel = true;                
         }
 
         protected override void OnClosed(EventArgs e)
