@@ -19,7 +19,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             cmbLang.Init();
             // The handler is attached after cmbLang.Init(), so the initial selection made during
             // Init does not count as a language change.
-            this.cmbLang.SelectedIndexChanged += new System.EventHandler((e, t) =>
+            this.cmbLang.SelectedIndexChanged += new System.EventHandler((sender, e) =>
             {
                 var newlang = (System.Globalization.CultureInfo)cmbLang.SelectedItem;
                 // The event is raised only when the selection differs from the current culture, so
@@ -47,7 +47,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             chkTrayIcon.Checked = this.app.Config.TrayIcon;
             // The handler is attached after the initial Checked value is loaded, so loading does
             // not write back to Config or toggle the tray icon.
-            chkTrayIcon.CheckedChanged += new EventHandler((e, t) =>
+            chkTrayIcon.CheckedChanged += new EventHandler((sender, e) =>
             {
                 this.app.Config.TrayIcon = chkTrayIcon.Checked;
                 // Hiding when minimized only applies together with the tray icon, which matches
@@ -57,7 +57,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             });
 
             chkHideWhenMinimized.Checked = this.app.Config.HideWhenMinimize;
-            chkHideWhenMinimized.CheckedChanged += new EventHandler((e, t) =>
+            chkHideWhenMinimized.CheckedChanged += new EventHandler((sender, e) =>
             {
                 this.app.Config.HideWhenMinimize = chkHideWhenMinimized.Checked;                
             });
