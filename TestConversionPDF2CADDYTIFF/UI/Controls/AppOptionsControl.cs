@@ -21,15 +21,15 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             // Init does not count as a language change.
             this.cmbLang.SelectedIndexChanged += new System.EventHandler((sender, e) =>
             {
-                var newlang = (System.Globalization.CultureInfo)cmbLang.SelectedItem;
+                var newLang = (System.Globalization.CultureInfo)cmbLang.SelectedItem;
                 // The event is raised only when the selection differs from the current culture, so
                 // reselecting the same language does nothing.
-                if (cmbLang.GetCurrent() != newlang)
+                if (cmbLang.GetCurrent() != newLang)
                 {
                     // Both cultures are set so that number and date formatting and the localized
                     // resources follow the new language.
-                    System.Threading.Thread.CurrentThread.CurrentCulture = newlang;
-                    System.Threading.Thread.CurrentThread.CurrentUICulture = newlang;
+                    System.Threading.Thread.CurrentThread.CurrentCulture = newLang;
+                    System.Threading.Thread.CurrentThread.CurrentUICulture = newLang;
                     // The event may have no subscriber yet, for example before the main form has
                     // attached its handler.
                     if (LanguageChanged != null)
