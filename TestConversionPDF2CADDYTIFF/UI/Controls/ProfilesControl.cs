@@ -260,8 +260,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                 int columnindex = e.ColumnIndex;
                 if (columnindex == 0 && e.RowIndex >= 0)
                 {
-                    DataGridViewRow raw = gridProfiles.Rows[e.RowIndex];
-                    DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)raw.Cells[columnindex];
+                    DataGridViewRow row = gridProfiles.Rows[e.RowIndex];
+                    DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)row.Cells[columnindex];
                     // EditedFormattedValue holds the state the click is producing; Value can still
                     // hold the state from before the click until the edit is committed.
                     bool check = (bool)cell.EditedFormattedValue;
