@@ -257,11 +257,11 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             try
             {
 
-                int columnindex = e.ColumnIndex;
-                if (columnindex == 0 && e.RowIndex >= 0)
+                int columnIndex = e.ColumnIndex;
+                if (columnIndex == 0 && e.RowIndex >= 0)
                 {
                     DataGridViewRow row = gridProfiles.Rows[e.RowIndex];
-                    DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)row.Cells[columnindex];
+                    DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)row.Cells[columnIndex];
                     // EditedFormattedValue holds the state the click is producing; Value can still
                     // hold the state from before the click until the edit is committed.
                     bool check = (bool)cell.EditedFormattedValue;
@@ -283,7 +283,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                         {
                             if (i != e.RowIndex)
                             {
-                                this.gridProfiles[columnindex, i].Value = !check;
+                                this.gridProfiles[columnIndex, i].Value = !check;
                                 ConverterProfile pr1 = new ConverterProfile();
                                 pr1.FromFile((string)gridProfiles["NameColumn", i].Value);
                                 pr1.IsDefault = !check;
