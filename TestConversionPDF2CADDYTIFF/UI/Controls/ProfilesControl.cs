@@ -29,8 +29,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             {
                 // Column 0 is the checkbox column bound to isDefault; the cast assumes every row
                 // holds a non-null bool.
-                bool dflt = (bool)gridProfiles[0, i].Value;
-                if (dflt) {
+                bool isDefault = (bool)gridProfiles[0, i].Value;
+                if (isDefault) {
                     res = (string)gridProfiles["NameColumn", i].Value;
                     break;
                 }
