@@ -270,13 +270,13 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                         string fileName = Path.Combine(ConverterProfile.profilesFolder, (string)gridProfiles["NameColumn", e.RowIndex].Value + ".xml");
 
                         this.gridProfiles[e.ColumnIndex, e.RowIndex].Value = check;
-                        ConverterProfile pr = new ConverterProfile();
-                        pr.FromFile((string)gridProfiles["NameColumn", e.RowIndex].Value);
-                        pr.IsDefault = check;
-                        XmlDocument document1 = new XmlDocument();
-                        XmlElement xmlNode = document1.CreateElement("settings");
-                        pr.SaveXML(document1, xmlNode);
-                        document1.Save(fileName);
+                        ConverterProfile checkedProfile = new ConverterProfile();
+                        checkedProfile.FromFile((string)gridProfiles["NameColumn", e.RowIndex].Value);
+                        checkedProfile.IsDefault = check;
+                        XmlDocument checkedDocument = new XmlDocument();
+                        XmlElement checkedNode = checkedDocument.CreateElement("settings");
+                        checkedProfile.SaveXML(checkedDocument, checkedNode);
+                        checkedDocument.Save(fileName);
                         // Keeps exactly one default: every other row is cleared in the grid and
                         // its XML file is rewritten with IsDefault false, one file per profile.
                         for (int i = 0; i < gridProfiles.Rows.Count; i++)
@@ -284,14 +284,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                             if (i != e.RowIndex)
                             {
                                 this.gridProfiles[columnIndex, i].Value = !check;
-                                ConverterProfile pr1 = new ConverterProfile();
-                                pr1.FromFile((string)gridProfiles["NameColumn", i].Value);
-                                pr1.IsDefault = !check;
-                                XmlDocument document = new XmlDocument();
-                                XmlElement xmlNode1 = document.CreateElement("settings");
-                                pr1.SaveXML(document, xmlNode1);
+                                ConverterProfile otherProfile = new ConverterProfile();
+                                otherProfile.FromFile((string)gridProfiles["NameColumn", i].Value);
+                                otherProfile.IsDefault = !check;
+                                XmlDocument otherDocument = new XmlDocument();
+                                XmlElement otherNode = otherDocument.CreateElement("settings");
+                                otherProfile.SaveXML(otherDocument, otherNode);
                                 fileName = Path.Combine(ConverterProfile.profilesFolder, (string)gridProfiles["NameColumn", i].Value + ".xml");
-                                document.Save(fileName);
+                                otherDocument.Save(fileName);
                             }
 
                         }
