@@ -220,14 +220,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
 
                     // The Default profile is re-saved with IsDefault true so the file matches the
                     // grid, whether or not the deleted profile was the default.
-                    ConverterProfile pr = new ConverterProfile();
-                    pr.FromFile("Default");
-                    pr.IsDefault = true;
-                    XmlDocument document1 = new XmlDocument();
-                    XmlElement xmlNode = document1.CreateElement("settings");
-                    pr.SaveXML(document1, xmlNode);
+                    ConverterProfile defaultProfile = new ConverterProfile();
+                    defaultProfile.FromFile("Default");
+                    defaultProfile.IsDefault = true;
+                    XmlDocument document = new XmlDocument();
+                    XmlElement xmlNode = document.CreateElement("settings");
+                    defaultProfile.SaveXML(document, xmlNode);
                     string fileName = Path.Combine(ConverterProfile.profilesFolder, "Default" + ".xml");
-                    document1.Save(fileName);
+                    document.Save(fileName);
 
                 }
                 catch (Exception ex)
