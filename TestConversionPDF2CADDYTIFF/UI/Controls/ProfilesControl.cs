@@ -47,7 +47,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                 BindingSource bindingSource = new BindingSource();
                 bindingSource.DataSource = profilesList;
                 // Arms SingleCheck only after the list is loaded; see the guard at the field.
-                processingEvent = true;
+                singleCheckArmed = true;
                 gridProfiles.AutoGenerateColumns = false;
                 gridProfiles.DataSource = bindingSource;
                 // Sets the initial enabled state of Edit and Delete from the starting selection.
@@ -245,15 +245,15 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         }
 
 
-        bool processingEvent = false;
+        bool singleCheckArmed = false;
         /// <summary>
-        /// Re-entrancy guard: the handler writes checkbox values itself, and while processingEvent
+        /// Re-entrancy guard: the handler writes checkbox values itself, and while singleCheckArmed
         /// is false any nested call returns at once. It starts false and only Init sets it true, so
         /// clicks before Init do nothing.
         /// </summary>
         private void SingleCheck(DataGridViewCellEventArgs e) {
-            if (processingEvent == false) { return; }
-            processingEvent = false;
+            if (singleCheckArmed == false) { return; }
+            singleCheckArmed = false;
             try
             {
 
@@ -309,7 +309,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             }
             // Always reached, since exceptions are caught above, so the guard is re-armed even
             // when a profile file fails to load or save.
-            processingEvent = true;
+            singleCheckArmed = true;
         }
 
 
