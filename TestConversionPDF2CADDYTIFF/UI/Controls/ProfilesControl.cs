@@ -210,8 +210,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                     int index = 0;
                     for (int i = 0; i < gridProfiles.Rows.Count; i++)
                     {
-                        string cellValue;
-                        cellValue = (string)gridProfiles["NameColumn", i].Value;
+                        string cellValue = (string)gridProfiles["NameColumn", i].Value;
                         if (cellValue.ToLower() == "default") { index = i; break; }
                     }
                     this.gridProfiles[0, index].Value = true;
