@@ -239,8 +239,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         private void gridProfiles_SelectionChanged(object sender, EventArgs e)
         {
             ConverterProfile profile = GetSelectedProfile();
-            btnDeleteProfile.Enabled = (profile == null) ? false : true;
-            btnEditProfile.Enabled = (profile == null) ? false : true;
+            btnDeleteProfile.Enabled = profile != null;
+            btnEditProfile.Enabled = profile != null;
         }
 
 
