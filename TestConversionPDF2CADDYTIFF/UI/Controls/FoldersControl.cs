@@ -50,26 +50,26 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         /// </summary>
         string SelectFolder(string initialFolder)
         {
-            using (FolderBrowserDialog fd = new FolderBrowserDialog())
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
             {
                 if (!String.IsNullOrEmpty(initialFolder))
                     if (Directory.Exists(initialFolder))
-                        fd.SelectedPath = initialFolder;
-                if (fd.ShowDialog() != DialogResult.OK)
+                        dialog.SelectedPath = initialFolder;
+                if (dialog.ShowDialog() != DialogResult.OK)
                     return "";
             
-                return fd.SelectedPath;
+                return dialog.SelectedPath;
             }
         }
 
-        void ProcessSelectedFolder(TextBox tx)
+        void ProcessSelectedFolder(TextBox textBox)
         {
-            string s = SelectFolder(tx.Text);
+            string folder = SelectFolder(textBox.Text);
             // An empty result means cancel, so the box keeps its previous path.
-            if (String.IsNullOrEmpty(s))
+            if (String.IsNullOrEmpty(folder))
                 return;
 
-            tx.Text = s;
+            textBox.Text = folder;
 
         }
 
@@ -90,9 +90,9 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             }
         }
 
-        void ProcessOpenFolderInExplorer(TextBox tx)
+        void ProcessOpenFolderInExplorer(TextBox textBox)
         {
-            OpenFolderInExplorer(tx.Text);
+            OpenFolderInExplorer(textBox.Text);
         }
 
         void btnOpenInput_Click(object sender, EventArgs e)
