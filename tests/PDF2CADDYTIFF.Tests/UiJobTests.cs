@@ -178,10 +178,10 @@ namespace PDF2CADDYTIFF.Tests
             Ui.Run(() =>
             {
                 FoldersControl folders = Page<FoldersControl>();
-                Assert.Equal(Path.Combine(root, "Input"), folders.TxtInputFolder);
-                Assert.Equal(Path.Combine(root, "Output"), folders.TxtOutputFolder);
+                Assert.Equal(Path.Combine(root, "Input"), folders.InputFolder);
+                Assert.Equal(Path.Combine(root, "Output"), folders.OutputFolder);
                 Ui.Answering(() => Ui.Call(folders, "btnBrowseInput_Click", null, EventArgs.Empty), new DialogResult[0]);
-                Assert.Equal(Path.Combine(root, "Input"), folders.TxtInputFolder);
+                Assert.Equal(Path.Combine(root, "Input"), folders.InputFolder);
             });
         }
 

@@ -20,14 +20,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             InitializeComponent();
         }
 
-        public string TxtInputFolder
+        public string InputFolder
         {
             get
             {
                 return txtInputFolder.Text.Trim();
             }
         }
-        public string TxtOutputFolder
+        public string OutputFolder
         {
             get
             {

@@ -364,23 +364,23 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                 {  
                     // Both folders are checked for presence and existence before anything is
                     // written to Config. A failed check leaves Config untouched.
-                    if (string.IsNullOrEmpty(foldersControl.TxtInputFolder))
+                    if (string.IsNullOrEmpty(foldersControl.InputFolder))
                     {
                         Utils.DisplayMessage("Please type the input folder.");
                         return;
                     }
-                    if (!Directory.Exists(foldersControl.TxtInputFolder))
+                    if (!Directory.Exists(foldersControl.InputFolder))
                     {
                         Utils.DisplayMessage("The input folder path is wrong.");
                         return;
                     }
                                 
-                    if (string.IsNullOrEmpty(foldersControl.TxtOutputFolder))
+                    if (string.IsNullOrEmpty(foldersControl.OutputFolder))
                     {
                         Utils.DisplayMessage("Please type the output folder.");
                         return;
                     }
-                    if (!Directory.Exists(foldersControl.TxtOutputFolder))
+                    if (!Directory.Exists(foldersControl.OutputFolder))
                     {
                         Utils.DisplayMessage("The output folder path is wrong.");
                         return;
@@ -389,8 +389,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
                     // The tray and minimize options are written to Config by AppOptionsControl as
                     // they change. This method copies only the folders, the default profile and
                     // the log settings.
-                    app.Config.InputFolder = foldersControl.TxtInputFolder;
-                    app.Config.OutputFolder = foldersControl.TxtOutputFolder;
+                    app.Config.InputFolder = foldersControl.InputFolder;
+                    app.Config.OutputFolder = foldersControl.OutputFolder;
             
                     app.Config.DefaultProfile = profilesControl.GetCurrentDefaultProfile();
 
