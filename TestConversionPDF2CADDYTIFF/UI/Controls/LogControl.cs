@@ -42,14 +42,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         /// <summary>
         /// Checked means logging is enabled. Init loads it from Config.EnableLog.
         /// </summary>
-        public bool ChkEnableLog
+        public bool EnableLog
         {
             get
             {
                 return chkDisabled.Checked;
             }
         }
-        public int UpdMaxLogSize
+        public int MaxLogSizeKB
         {
             get
             {

@@ -394,8 +394,8 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             
                     app.Config.DefaultProfile = profilesControl.GetCurrentDefaultProfile();
 
-                    app.Config.EnableLog = logControl.ChkEnableLog;
-                    app.Config.MaxLogSizeKB = logControl.UpdMaxLogSize;
+                    app.Config.EnableLog = logControl.EnableLog;
+                    app.Config.MaxLogSizeKB = logControl.MaxLogSizeKB;
                    
                     app.SaveConfig();
                 }
