@@ -38,11 +38,11 @@ namespace CM_PDF2CADDYTIFFSVC
         {
             try
             {
-                string exe_path = CM_PDF2CADDYTIFFApp.GetConfigFolderPath();
+                string configPath = CM_PDF2CADDYTIFFApp.GetConfigFolderPath();
                 // The settings file is named after the engine, for example an app named X reads
                 // X.xml from the config folder.
-                exe_path = Path.Combine(exe_path, CM_PDF2CADDYTIFFApp.GetAppName() + ".xml");
-                app = new CM_PDF2CADDYTIFFApp(exe_path);
+                configPath = Path.Combine(configPath, CM_PDF2CADDYTIFFApp.GetAppName() + ".xml");
+                app = new CM_PDF2CADDYTIFFApp(configPath);
                 app.InitServerPort(8866);
                 app.Start();
             }
