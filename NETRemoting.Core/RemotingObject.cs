@@ -85,8 +85,6 @@ namespace NETRemoting.Core
 
             try
             {
-                string url = ObjectUri;
-
                 IDictionary channelProperties = new Hashtable();
                 channelProperties["port"] = Port;
                 // Only connections from the local machine are accepted on this port.
@@ -97,7 +95,7 @@ namespace NETRemoting.Core
                 // Singleton mode makes every client call reach one server instance; the figures
                 // are static anyway, so all callers read the same values.
                 RemotingConfiguration.RegisterWellKnownServiceType(
-                    typeof(RemotingObject), url, WellKnownObjectMode.Singleton);
+                    typeof(RemotingObject), ObjectUri, WellKnownObjectMode.Singleton);
             }
             catch (Exception exc)
             {
