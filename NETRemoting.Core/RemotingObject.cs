@@ -139,35 +139,35 @@ namespace NETRemoting.Core
         {
             add
             {
-                EventHandler getStatisticsEvent = evtOnGetStatistics;
+                EventHandler current = evtOnGetStatistics;
 
                 //Add the client event handler to the event in an thread-safe way
-                EventHandler newGetStatisticsEvent;
+                EventHandler snapshot;
                 // Lock-free add: combine with the snapshot, then publish only if the field still
                 // holds that snapshot; if another thread changed it meanwhile, retry with the
                 // value CompareExchange returned, so no concurrent subscription is lost.
                 do
                 {
-                    newGetStatisticsEvent = getStatisticsEvent;
-                    EventHandler toBeAddedEvent = (EventHandler)Delegate.Combine(newGetStatisticsEvent, value);
-                    getStatisticsEvent = System.Threading.Interlocked.CompareExchange(ref evtOnGetStatistics, toBeAddedEvent, newGetStatisticsEvent);
-                } while (getStatisticsEvent != newGetStatisticsEvent);
+                    snapshot = current;
+                    EventHandler toBeAddedEvent = (EventHandler)Delegate.Combine(snapshot, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref evtOnGetStatistics, toBeAddedEvent, snapshot);
+                } while (current != snapshot);
 
             }
             remove
             {
-                EventHandler getStatisticsEvent = evtOnGetStatistics;
+                EventHandler current = evtOnGetStatistics;
 
                 //Remove the client event handler from the event in an thread-safe way
-                EventHandler newGetStatisticsEvent;
+                EventHandler snapshot;
                 // Same compare-and-retry loop as add; removing a handler that was never added
                 // leaves the list unchanged and the loop ends on the first pass.
                 do
                 {
-                    newGetStatisticsEvent = getStatisticsEvent;
-                    EventHandler toBeRemovedEvent = (EventHandler)Delegate.Remove(newGetStatisticsEvent, value);
-                    getStatisticsEvent = System.Threading.Interlocked.CompareExchange(ref evtOnGetStatistics, toBeRemovedEvent, newGetStatisticsEvent);
-                } while (getStatisticsEvent != newGetStatisticsEvent);
+                    snapshot = current;
+                    EventHandler toBeRemovedEvent = (EventHandler)Delegate.Remove(snapshot, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref evtOnGetStatistics, toBeRemovedEvent, snapshot);
+                } while (current != snapshot);
 
             }
         }
