@@ -142,7 +142,7 @@ namespace CM_PDF2CADDYTIFF
             set { defaultSection["DefaultProfileName"].StringValue = value; }
         }
 
-        public bool ParalellProcessing
+        public bool ParallelProcessing
         {
             get { return processingSection["ParalellProcessing"].BoolValue; }
             set { processingSection["ParalellProcessing"].BoolValue = value; }

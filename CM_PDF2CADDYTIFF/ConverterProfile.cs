@@ -22,9 +22,9 @@ namespace CM_PDF2CADDYTIFF
 
         #region Settings
         const string strConversionPdf2ImageDpi = "conversionPdf2ImageDpi";
-        const string strPalleteWeight = "palleteWeight";
+        const string strPaletteWeight = "palleteWeight";
         const string strPageFormat = "pageFormat";
-        const string strTiffCompresion = "tiffCompresion";
+        const string strTiffCompression = "tiffCompresion";
         const string strDeleteInput = "deleteInput";
 
         const string strArchiveInput = "archiveInput";
@@ -40,9 +40,9 @@ namespace CM_PDF2CADDYTIFF
 
         string name = "";
         int conversionPdf2ImageDpi = 300;
-        int palleteWeight = 12;
+        int paletteWeight = 12;
         string pageFormat = "A4";
-        GdPicture9.TiffCompression tiffCompresion = GdPicture9.TiffCompression.TiffCompressionCCITT4;
+        GdPicture9.TiffCompression tiffCompression = GdPicture9.TiffCompression.TiffCompressionCCITT4;
         bool deleteInput = true;
 
         bool archiveInput = false;
@@ -63,9 +63,9 @@ namespace CM_PDF2CADDYTIFF
         #region Properties
         public string Name { get => name; set => name = value; }
         public int ConversionPdf2ImageDpi { get => conversionPdf2ImageDpi; set => conversionPdf2ImageDpi = value; }
-        public int PalleteWeight { get => palleteWeight; set => palleteWeight = value; }
+        public int PaletteWeight { get => paletteWeight; set => paletteWeight = value; }
         public string PageFormat { get => pageFormat; set => pageFormat = value; }
-        public GdPicture9.TiffCompression TiffCompresion { get => tiffCompresion; set => tiffCompresion = value; }
+        public GdPicture9.TiffCompression TiffCompression { get => tiffCompression; set => tiffCompression = value; }
         public bool DeleteInput { get => deleteInput; set => deleteInput = value; }
 
         public bool ArchiveInput { get => archiveInput; set => archiveInput = value; }
@@ -364,16 +364,16 @@ namespace CM_PDF2CADDYTIFF
             attr.Value = conversionPdf2ImageDpi.ToString();
             settings.Attributes.Append(attr);
 
-            attr = xd.CreateAttribute(strPalleteWeight);
-            attr.Value = palleteWeight.ToString();
+            attr = xd.CreateAttribute(strPaletteWeight);
+            attr.Value = paletteWeight.ToString();
             settings.Attributes.Append(attr);
 
             attr = xd.CreateAttribute(strPageFormat);
             attr.Value = pageFormat;
             settings.Attributes.Append(attr);
 
-            attr = xd.CreateAttribute(strTiffCompresion);
-            attr.Value = tiffCompresion.ToString();
+            attr = xd.CreateAttribute(strTiffCompression);
+            attr.Value = tiffCompression.ToString();
             settings.Attributes.Append(attr);
             settings.Attributes.Append(attr);
 
@@ -419,9 +419,9 @@ namespace CM_PDF2CADDYTIFF
                 conversionPdf2ImageDpi = int.Parse(settings.Attributes[strConversionPdf2ImageDpi].Value);
             }
 
-            if (settings.HasAttribute(strPalleteWeight))
+            if (settings.HasAttribute(strPaletteWeight))
             {
-                palleteWeight = int.Parse(settings.Attributes[strPalleteWeight].Value);
+                paletteWeight = int.Parse(settings.Attributes[strPaletteWeight].Value);
             }
 
             if (settings.HasAttribute(strPageFormat))
@@ -429,13 +429,13 @@ namespace CM_PDF2CADDYTIFF
                 pageFormat = settings.Attributes[strPageFormat].Value;
             }
 
-            if (settings.HasAttribute(strTiffCompresion))
+            if (settings.HasAttribute(strTiffCompression))
             {
                 // Any compression name the SDK knows is read back. An unknown name leaves the
                 // current field value in place.
                 GdPicture9.TiffCompression compression;
-                if (Enum.TryParse(settings.Attributes[strTiffCompresion].Value, out compression))
-                    tiffCompresion = compression;
+                if (Enum.TryParse(settings.Attributes[strTiffCompression].Value, out compression))
+                    tiffCompression = compression;
             }
 
             if (settings.HasAttribute(strDeleteInput))

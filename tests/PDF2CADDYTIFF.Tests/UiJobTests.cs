@@ -301,14 +301,14 @@ namespace PDF2CADDYTIFF.Tests
         public void ProcessingOptionsAreKeptInTheConfig()
         {
             app = TestFiles.CreateApp(root);
-            app.Config.ParalellProcessing = false;
+            app.Config.ParallelProcessing = false;
             ShowMainForm();
             Ui.Run(() =>
             {
                 ProcessingOptionsControl processing = Ui.Field<ProcessingOptionsControl>(form, "processingControl");
                 // Parallel processing shows as stored, and its box turns the thread options on and off.
-                CheckBox parallel = Ui.Field<CheckBox>(processing, "chkParalellProcessing");
-                GroupBox threads = Ui.Field<GroupBox>(processing, "groupParalellProcessing");
+                CheckBox parallel = Ui.Field<CheckBox>(processing, "chkParallelProcessing");
+                GroupBox threads = Ui.Field<GroupBox>(processing, "groupParallelProcessing");
                 Assert.False(parallel.Checked);
                 Assert.False(threads.Enabled);
                 parallel.Checked = true;
@@ -326,7 +326,7 @@ namespace PDF2CADDYTIFF.Tests
             Assert.Equal(1, saved.MonitoringMode);
             Assert.Equal(20, saved.MaxFilesToRead);
             Assert.Equal(3, saved.NrFolderThreads);
-            Assert.False(saved.ParalellProcessing);
+            Assert.False(saved.ParallelProcessing);
         }
 
         [Fact]

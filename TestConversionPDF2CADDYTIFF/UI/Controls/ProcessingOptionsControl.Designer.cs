@@ -23,13 +23,13 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             this.labelMaxFilesToRead = new System.Windows.Forms.Label();
             this.cmbFolderMonitoring = new System.Windows.Forms.ComboBox();
             this.label1 = new System.Windows.Forms.Label();
-            this.groupParalellProcessing = new System.Windows.Forms.GroupBox();
+            this.groupParallelProcessing = new System.Windows.Forms.GroupBox();
             this.checkBox1 = new System.Windows.Forms.CheckBox();
             this.updFolders = new System.Windows.Forms.NumericUpDown();
-            this.chkParalellProcessing = new System.Windows.Forms.CheckBox();
+            this.chkParallelProcessing = new System.Windows.Forms.CheckBox();
             this.groupBox4.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.updMaxFilesToRead)).BeginInit();
-            this.groupParalellProcessing.SuspendLayout();
+            this.groupParallelProcessing.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.updFolders)).BeginInit();
             this.SuspendLayout();
             // 
@@ -98,14 +98,14 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             resources.ApplyResources(this.label1, "label1");
             this.label1.Name = "label1";
             // 
-            // groupParalellProcessing
+            // groupParallelProcessing
             // 
-            resources.ApplyResources(this.groupParalellProcessing, "groupParalellProcessing");
-            this.groupParalellProcessing.Controls.Add(this.checkBox1);
-            this.groupParalellProcessing.Controls.Add(this.label1);
-            this.groupParalellProcessing.Controls.Add(this.updFolders);
-            this.groupParalellProcessing.Name = "groupParalellProcessing";
-            this.groupParalellProcessing.TabStop = false;
+            resources.ApplyResources(this.groupParallelProcessing, "groupParallelProcessing");
+            this.groupParallelProcessing.Controls.Add(this.checkBox1);
+            this.groupParallelProcessing.Controls.Add(this.label1);
+            this.groupParallelProcessing.Controls.Add(this.updFolders);
+            this.groupParallelProcessing.Name = "groupParallelProcessing";
+            this.groupParallelProcessing.TabStop = false;
             // 
             // checkBox1
             // 
@@ -114,7 +114,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             this.checkBox1.CheckState = System.Windows.Forms.CheckState.Checked;
             this.checkBox1.Name = "checkBox1";
             this.checkBox1.UseVisualStyleBackColor = true;
-            this.chkParalellProcessing.CheckedChanged += new System.EventHandler(this.chkParalellProcessing_CheckedChanged);
+            this.chkParallelProcessing.CheckedChanged += new System.EventHandler(this.chkParallelProcessing_CheckedChanged);
             // 
             // updFolders
             // 
@@ -136,27 +136,27 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             0,
             0});
             // 
-            // chkParalellProcessing
+            // chkParallelProcessing
             // 
-            resources.ApplyResources(this.chkParalellProcessing, "chkParalellProcessing");
-            this.chkParalellProcessing.Checked = true;
-            this.chkParalellProcessing.CheckState = System.Windows.Forms.CheckState.Checked;
-            this.chkParalellProcessing.Name = "chkParalellProcessing";
-            this.chkParalellProcessing.UseVisualStyleBackColor = true;
+            resources.ApplyResources(this.chkParallelProcessing, "chkParallelProcessing");
+            this.chkParallelProcessing.Checked = true;
+            this.chkParallelProcessing.CheckState = System.Windows.Forms.CheckState.Checked;
+            this.chkParallelProcessing.Name = "chkParallelProcessing";
+            this.chkParallelProcessing.UseVisualStyleBackColor = true;
             // 
             // ProcessingOptionsControl
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.groupBox4);
-            this.Controls.Add(this.groupParalellProcessing);
-            this.Controls.Add(this.chkParalellProcessing);
+            this.Controls.Add(this.groupParallelProcessing);
+            this.Controls.Add(this.chkParallelProcessing);
             this.Name = "ProcessingOptionsControl";
             this.groupBox4.ResumeLayout(false);
             this.groupBox4.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.updMaxFilesToRead)).EndInit();
-            this.groupParalellProcessing.ResumeLayout(false);
-            this.groupParalellProcessing.PerformLayout();
+            this.groupParallelProcessing.ResumeLayout(false);
+            this.groupParallelProcessing.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.updFolders)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -167,9 +167,9 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         private System.Windows.Forms.Label labelMaxFilesToRead;
         private System.Windows.Forms.ComboBox cmbFolderMonitoring;
         private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.GroupBox groupParalellProcessing;
+        private System.Windows.Forms.GroupBox groupParallelProcessing;
         private System.Windows.Forms.NumericUpDown updFolders;
-        private System.Windows.Forms.CheckBox chkParalellProcessing;
+        private System.Windows.Forms.CheckBox chkParallelProcessing;
         private System.Windows.Forms.CheckBox checkBox1;
         private System.Windows.Forms.Label lblMonitoringMode;
         private System.Windows.Forms.ComboBox cmbMonitoringMode;

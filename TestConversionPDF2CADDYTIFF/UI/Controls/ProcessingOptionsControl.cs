@@ -20,7 +20,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             EnableFileMonitoring();
 
             // Sets the group's enabled state before Init runs.
-            chkParalellProcessing_CheckedChanged(null, null);
+            chkParallelProcessing_CheckedChanged(null, null);
         }
 
         void EnableFileMonitoring()
@@ -64,16 +64,16 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
                 app.MaxFilesToRead = (int)updMaxFilesToRead.Value;
                                                 };
 
-            chkParalellProcessing.Checked = app.Config.ParalellProcessing;
+            chkParallelProcessing.Checked = app.Config.ParallelProcessing;
             // Must be within 1..10. The handlers below are attached afterwards, so loading does
             // not write back to Config.
             updFolders.Value = app.Config.NrFolderThreads;
 
-            chkParalellProcessing_CheckedChanged(null,null);
+            chkParallelProcessing_CheckedChanged(null,null);
 
-            chkParalellProcessing.CheckedChanged += (sender, e) =>
+            chkParallelProcessing.CheckedChanged += (sender, e) =>
             {
-                app.Config.ParalellProcessing = chkParalellProcessing.Checked;
+                app.Config.ParallelProcessing = chkParallelProcessing.Checked;
             };
 
             updFolders.ValueChanged += (sender, e) =>
@@ -86,12 +86,12 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         }
 
         /// <summary>
-        /// Wired in the designer to chkParalellProcessing. It enables the group from that box,
+        /// Wired in the designer to chkParallelProcessing. It enables the group from that box,
         /// then leaves checkBox1 (folder threads) checked.
         /// </summary>
-        private void chkParalellProcessing_CheckedChanged(object sender, EventArgs e)
+        private void chkParallelProcessing_CheckedChanged(object sender, EventArgs e)
         {
-            groupParalellProcessing.Enabled = chkParalellProcessing.Checked;
+            groupParallelProcessing.Enabled = chkParallelProcessing.Checked;
  
             checkBox1.Checked = true;
         }
