@@ -77,7 +77,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
 
         #endregion
 
-        #region Atributes
+        #region Attributes
         private CM_PDF2CADDYTIFFApp app;
 
         private MainForm mainForm;

@@ -36,7 +36,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             lblCurrentFileValue.Text = currentFile;
         }
 
-        #region Atributes
+        #region Attributes
         private CM_PDF2CADDYTIFFApp app;
 
         private NotifyIcon notifyIcon;

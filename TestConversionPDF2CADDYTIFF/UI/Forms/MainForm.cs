@@ -338,7 +338,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
         {            
             navigationControl.Validate();
             if (!Utils.AskYesNo(Resources.strStartService)) return;
-            // if not startet ... start the service now
+            // if not started ... start the service now
             if (!ServiceStatusMon.StartService())
             {
                 MessageBox.Show("The service can not be started.");
@@ -454,7 +454,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Forms
             splashControl.Stop();
         }
 
-        // The real form UI inicialization.
+        // The real form UI initialization.
         void InitUI()
         {
             // Update splash status
