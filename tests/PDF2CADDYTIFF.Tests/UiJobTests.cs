@@ -253,7 +253,7 @@ namespace PDF2CADDYTIFF.Tests
                 Assert.Single(ConverterProfile.GetProfiles(), p => p.IsDefault);
 
                 File.Delete(Path.Combine(root, "Profiles", "New profile.xml"));
-                Ui.Call(profiles, "bntRefresh_Click", null, EventArgs.Empty);
+                Ui.Call(profiles, "btnRefresh_Click", null, EventArgs.Empty);
                 Assert.Equal(new[] { "Default" }, names());
             });
         }

@@ -18,7 +18,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ProfilesControl));
-            this.bntRefresh = new System.Windows.Forms.Button();
+            this.btnRefresh = new System.Windows.Forms.Button();
             this.btnNewProfile = new System.Windows.Forms.Button();
             this.btnCopyProfile = new System.Windows.Forms.Button();
             this.btnDeleteProfile = new System.Windows.Forms.Button();
@@ -29,12 +29,12 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             ((System.ComponentModel.ISupportInitialize)(this.gridProfiles)).BeginInit();
             this.SuspendLayout();
             // 
-            // bntRefresh
+            // btnRefresh
             // 
-            resources.ApplyResources(this.bntRefresh, "bntRefresh");
-            this.bntRefresh.Name = "bntRefresh";
-            this.bntRefresh.UseVisualStyleBackColor = true;
-            this.bntRefresh.Click += new System.EventHandler(this.bntRefresh_Click);
+            resources.ApplyResources(this.btnRefresh, "btnRefresh");
+            this.btnRefresh.Name = "btnRefresh";
+            this.btnRefresh.UseVisualStyleBackColor = true;
+            this.btnRefresh.Click += new System.EventHandler(this.btnRefresh_Click);
             // 
             // btnNewProfile
             // 
@@ -105,7 +105,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.bntRefresh);
+            this.Controls.Add(this.btnRefresh);
             this.Controls.Add(this.btnNewProfile);
             this.Controls.Add(this.btnCopyProfile);
             this.Controls.Add(this.btnDeleteProfile);
@@ -119,7 +119,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
 
         #endregion
 
-        private System.Windows.Forms.Button bntRefresh;
+        private System.Windows.Forms.Button btnRefresh;
         private System.Windows.Forms.Button btnNewProfile;
         private System.Windows.Forms.Button btnCopyProfile;
         private System.Windows.Forms.Button btnDeleteProfile;

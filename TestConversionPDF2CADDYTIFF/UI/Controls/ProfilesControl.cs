@@ -395,7 +395,7 @@ namespace TestConversionPDF2CADDYTIFF.UI.Controls
             }
         }
 
-        private void bntRefresh_Click(object sender, EventArgs e)
+        private void btnRefresh_Click(object sender, EventArgs e)
         {
             RefreshItems();
         }
